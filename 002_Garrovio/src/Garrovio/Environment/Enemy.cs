@@ -1,0 +1,68 @@
+using Common.Utils;
+using Common.Signal;
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace Garrovio.Environment
+{
+    public class Enemy : Character
+    {
+        const string ANIM_BLOCK_REACTION = "Block_React";
+        const string ANIM_SHOOT_TRIGGER = "Shoot";
+
+        [SerializeField]
+        EnemyModel [] enemyPrefabs;
+
+        Dictionary<EnemyType, EnemyModel> modelDictionary;
+        EnemyModel activeModel;
+
+        void Awake()
+        {
+            rigidbody = gameObject.GetComponent<Rigidbody>();
+            currentMovementDirection = MovementDirection.FORWARD;
+
+            modelDictionary = new Dictionary<EnemyType, EnemyModel>();
+            foreach (EnemyModel model in enemyPrefabs)
+            {
+                modelDictionary.Add(model.Type, model);
+            }
+        }
+
+        public void SetEnemyModel(EnemyType type)
+        {
+            activeModel = GameObject.Instantiate(modelDictionary[type]);
+            activeModel.transform.SetParent(this.transform);
+            activeModel.transform.localPosition = Vector3.zero;
+            activeModel.transform.localEulerAngles = Vector3.zero;
+
+            animator = activeModel.GetComponent<Animator>();
+            ballPosition = activeModel.BallPosition.transform;
+            shadow.SetTarget(activeModel.MainBodyJoint);
+
+            SetPositionState(PositionState.IDLE);
+        }
+
+        public virtual void Shoot()
+        {
+            animator.SetTrigger(ANIM_SHOOT_TRIGGER);
+        }
+
+		public void Blocked()
+        {
+            animator.SetBool(ANIM_BLOCK_REACTION, true);
+        }
+
+        public void SidestepLeft_Long(OnMoveEnd movementEndDelegate, float speed)
+        {
+            
+            AnimationController.SetTrigger(ANIM_MOVE_LEFT_LONG);
+            Factory.Get<CoroutineHelper>().StartProcess(1.03f, delegate { SidestepLeft(true, movementEndDelegate, speed); }, gameObject);
+        }
+
+        public void SidestepRight_Long(OnMoveEnd movementEndDelegate, float speed)
+        {
+            AnimationController.SetTrigger(ANIM_MOVE_RIGHT_LONG);
+            Factory.Get<CoroutineHelper>().StartProcess(1.03f, delegate { SidestepRight(true, movementEndDelegate, speed); }, gameObject);
+        }
+    }
+}

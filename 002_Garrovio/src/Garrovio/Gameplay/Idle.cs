@@ -1,0 +1,41 @@
+using Garrovio.Common.Attributes;
+using System;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Garrovio.Common.Singleton;
+using Garrovio.Control;
+
+namespace Garrovio.Gameplay
+{
+    [Serializable]
+    public class Idle : Routine
+    {
+        public Idle(OnProcessRoutine process)
+        {
+            this.routineName = "Idle";
+            this.process = process;
+        }
+
+        public override void Reset()
+        {
+            StartRoutine();
+        }
+
+        public override void Act()
+        {
+        }
+
+        public override RoutineType Act(OnProcessRoutine process = null)
+        {
+            GameCommand gameCommand = new GameCommand();
+            gameCommand.Type = GameCommandType.IDLE;
+            gameCommand.FromEnemy = true;
+
+            this.TriggerCommand(process, gameCommand);
+
+            Succeed();
+
+            return routineType;
+        }
+    }
+}

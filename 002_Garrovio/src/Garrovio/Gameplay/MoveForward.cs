@@ -1,0 +1,41 @@
+using Garrovio.Common.Attributes;
+using System;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Garrovio.Common.Singleton;
+using Garrovio.Control;
+
+namespace Garrovio.Gameplay
+{
+    [Serializable]
+    public class MoveForward : Routine
+    {
+        public MoveForward(OnProcessRoutine process)
+        {
+            this.routineName = "MoveForward";
+            this.process = process;
+        }
+
+        public override void Reset()
+        {
+            StartRoutine();
+        }
+
+        public override void Act()
+        {
+        }
+
+        public override RoutineType Act(OnProcessRoutine process = null)
+        {
+            GameCommand gameCommand = new GameCommand();
+            gameCommand.Type = GameCommandType.FORWARD;
+            gameCommand.FromEnemy = true;
+
+            this.TriggerCommand(process, gameCommand);
+
+            Succeed();
+
+            return routineType;
+        }
+    }
+}

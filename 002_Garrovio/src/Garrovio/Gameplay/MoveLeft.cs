@@ -1,0 +1,40 @@
+using Garrovio.Common.Attributes;
+using System;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Garrovio.Control;
+
+namespace Garrovio.Gameplay
+{
+    [Serializable]
+    public class MoveLeft : Routine
+    {
+        public MoveLeft(OnProcessRoutine process)
+        {
+            this.routineName = "MoveLeft";
+            this.process = process;
+        }
+
+        public override void Reset()
+        {
+            StartRoutine();
+        }
+
+        public override void Act()
+        {
+        }
+
+        public override RoutineType Act(OnProcessRoutine process = null)
+        {
+            GameCommand gameCommand = new GameCommand();
+            gameCommand.Type = GameCommandType.LEFT;
+            gameCommand.FromEnemy = true;
+
+            this.TriggerCommand(process, gameCommand);
+
+            Succeed();
+
+            return routineType;
+        }
+    }
+}

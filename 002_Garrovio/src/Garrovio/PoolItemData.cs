@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+
+namespace Garrovio
+{
+    [System.Serializable]
+    public class PoolItemData : IPoolItemData
+    {
+        public const string ITEMS = "Items";
+        public List<PoolItem> Items;
+
+        public PoolItemData()
+        {
+            Items = new List<PoolItem>();
+        }
+
+        public PoolItemData Clone()
+        {
+            return From(this);
+        }
+
+        public Dictionary<string, object> ToDictionary()
+        {
+            Dictionary<string, object> dict = new Dictionary<string, object>();
+            dict.Add(ITEMS, Items);
+            return dict;
+        }
+
+        public static PoolItemData From(string jsonString)
+        {
+            var dict = (Dictionary<string, object>)MiniJSON.Json.Deserialize(jsonString);
+            Assertion.Assert(dict.ContainsKey(ITEMS));
+            var pool = new PoolItemData();
+
+            var list = (List<object>)dict[ITEMS];
+            list.ForEach(p =>
+            {
+                var item = PoolItem.From((Dictionary<string, object>)p);
+                pool.Items.Add(item);
+            });
+
+            return pool;
+        }
+
+
+        public static PoolItemData From(PoolItemData source)
+        {
+            var decksource = new PoolItemData();
+            decksource.Items = new List<PoolItem>(source.Items.ToArray());
+            return decksource;
+        }
+
+    }
+
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Garrovio
+{
+    [Serializable]
+    public class StatsReward
+    {
+        public LevelType Type;
+        public int Value;
+    }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+namespace Garrovio.UI {
+	public class TopBar : MonoBehaviour {
+	}
+}
