@@ -11,10 +11,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
-using Garneto.Common.Query;
-using Garneto.Common.Event;
-using Garneto.Common.UI;
-using Garneto.Common.Sound;
+using Common.Query;
+using Common.Event;
+using Common.UI;
+using Common.Sound;
 
 
 namespace Garneto

@@ -4,10 +4,10 @@
  * selection.
  */
 using UnityEngine;
-using Garneto.Common;
-using Garneto.Common.Query;
-using Garneto.Common.Event;
-using Garneto.Common.UI;
+using Common;
+using Common.Query;
+using Common.Event;
+using Common.UI;
 
 
 namespace Garneto
