@@ -508,7 +508,7 @@ namespace UnityEngine
 
         private static object CloneValue(object value, Type type, Dictionary<Object, Object> map)
         {
-            if (value == null) { return null; }
+            if (value == null || value is string) { return value; }
             if (value is Object o) { return map.TryGetValue(o, out Object mapped) ? mapped : o; }
             if (value is Array array)
             {
