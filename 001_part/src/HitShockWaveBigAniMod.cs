@@ -1,9 +1,9 @@
 using UnityEngine;
 
 [System.Serializable]
-public partial class HitshockwavebigAniMod : MonoBehaviour
+public partial class HitShockWaveBigAniMod : MonoBehaviour
 {
-	public HitshockwavebigAniMod () {
+	public HitShockWaveBigAniMod () {
 		uvAnimationTileX = 24;
 		uvAnimationTileY = 1;
 		framesPerSecond = 10.0f;

@@ -81,7 +81,7 @@ public class BBShopItem : MonoBehaviour
 						itemCurrency [1].GetComponent<Image> ().color = Color.white;
 					}
 
-					((Component)button).gameObject.GetComponent<Button> ().interactable = true;
+					((Component)button).gameObject.GetComponent<UnityEngine.UI.Button> ().interactable = true;
 				} else {
 					button.sprite = buttonSprite [1];
 					button.color = Color.gray;
@@ -93,7 +93,7 @@ public class BBShopItem : MonoBehaviour
 						itemCurrency [1].GetComponent<Image> ().color = Color.gray;
 					}
 
-					((Component)button).gameObject.GetComponent<Button> ().interactable = false;
+					((Component)button).gameObject.GetComponent<UnityEngine.UI.Button> ().interactable = false;
 				}
 
 				if (itemData.currency == BBShopItemData.Currency.cash) {
@@ -109,11 +109,11 @@ public class BBShopItem : MonoBehaviour
 				button.sprite = buttonSprite [0];
 
 				if (isEquipped) {
-					((Component)button).gameObject.GetComponent<Button> ().interactable = false;
+					((Component)button).gameObject.GetComponent<UnityEngine.UI.Button> ().interactable = false;
 					button.color = Color.gray;
 					itemStatus.text = "In Use";
 				} else {
-					((Component)button).gameObject.GetComponent<Button> ().interactable = true;
+					((Component)button).gameObject.GetComponent<UnityEngine.UI.Button> ().interactable = true;
 					button.color = Color.white;
 					itemStatus.text = "Equip";
 				}

@@ -1,5 +1,5 @@
-using Garrovio.Common.Singleton;
-using Garrovio.Control;
+using Common.Singleton;
+using Garrovio.Controls;
 using UnityEngine;
 using UnityEngine.Advertisements;
 public class FloorTrigger : MonoBehaviour

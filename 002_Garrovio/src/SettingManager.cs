@@ -14,7 +14,7 @@ public class SettingManager : MonoBehaviour {
     private Toggle bgmToggle, sfxToggle, alarmToggle;
 
     [SerializeField]
-    private Button FBButton;
+    private UnityEngine.UI.Button FBButton;
     [SerializeField]
     private Text FBText;
 

@@ -61,7 +61,7 @@ public class ShopWindowManager : MonoBehaviour
             itemName.text = myData.itemName.ToString();
             iconDisplay.sprite = itemIconDictionary[Common.Utils.Factory.Get<BallDataManager>().GetBallType(myData.itemID.ToString())].Icon;
             windowPurchase.SetActive(true);
-            if(myData.currency == BBShopItemData.Currency.Soft)
+            if(myData.currency == BBShopItemData.Currency.cash)
             {
                 currency[0].gameObject.SetActive(true);
                 currency[1].gameObject.SetActive(false);

@@ -61,7 +61,7 @@ public class VNManager : MonoBehaviour {
     /// </summary>
     private int segmentNumber;
 	[SerializeField]
-    private Button nextButton;
+    private UnityEngine.UI.Button nextButton;
 
     public RetrieveCutSceneData RetrievedData
     {

@@ -8,7 +8,16 @@ namespace UnityEngine
 
     public class Sprite : Object { }
 
-    public class Font : Object { }
+    /// <summary>No glyphs here: every character at size N advances round(N * 0.6) pixels (size 0: the default 14).</summary>
+    public class Font : Object
+    {
+        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size)
+        {
+            int pixels = size > 0 ? size : 14;
+            info = new CharacterInfo { index = ch, size = size, advance = Mathf.RoundToInt(pixels * 0.6f) };
+            return true;
+        }
+    }
 
     public class Canvas : Behaviour
     {

@@ -24,6 +24,7 @@ namespace UnityEngine
 
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
         public int childCount { get { return children.Count; } }
+        public int GetChildCount() { return childCount; }
 
         public Transform GetChild(int index) { return children[index]; }
 

@@ -21,3 +21,5 @@ namespace Common.Managers { }
 namespace Common.Pooling { }
 namespace Common.Sound { }
 namespace Common.UI.Widget { }
+namespace Common.Attributes { }
+namespace Common.Singleton { }

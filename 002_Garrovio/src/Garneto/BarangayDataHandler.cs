@@ -1728,7 +1728,7 @@ namespace Garneto
                 {
                     if (inventoryItemData != null)
                     {
-                        myItem.status = (inventoryItemData.ContainsKey(myItem.itemID.ToString())) ? BBShopItemData.itemStatus.Bought : BBShopItemData.itemStatus.Purchasable;
+                        myItem.status = (inventoryItemData.ContainsKey(myItem.itemID.ToString())) ? BBShopItemData.itemStatus.Bought : BBShopItemData.itemStatus.Unlocked;
                     }
                 }
                 else

@@ -10,7 +10,6 @@ using Common.Analytics;
 using Common.Query;
 using Garrovio;
 using Garrovio.Data;
-using Garrovio.Scene;
 using Garneto;
 using Common.Extensions;
 using UniRx;

@@ -33,9 +33,9 @@ namespace Garneto
         [SerializeField] Text textPearls;
         [SerializeField] Text topBarTitle;
 
-        [SerializeField] Button coinsButton;
-        [SerializeField] Button pearlsButton;
-        [SerializeField] Button energyButton;
+        [SerializeField] UnityEngine.UI.Button coinsButton;
+        [SerializeField] UnityEngine.UI.Button pearlsButton;
+        [SerializeField] UnityEngine.UI.Button energyButton;
 
         [SerializeField] GameObject backButton;
         [SerializeField] GameObject EnergyBar;

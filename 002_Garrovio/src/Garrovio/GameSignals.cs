@@ -1,4 +1,4 @@
-using Garrovio.Common.Signal;
+using Common.Signal;
 using UnityEngine.Advertisements;
 namespace Garrovio
 {

@@ -34,13 +34,13 @@ namespace Garrovio {
 		}
 
 		public void OnClickedResume() {
-			Factory.Get<Garrovio.UI.AudioPlayer>().PlaySFX(Garrovio.UI.SFX.ButtonClick, 1f);
+			Factory.Get<Garrovio.AudioPlayer>().PlaySFX(Garrovio.SFX.ButtonClick, 1f);
 			callBackHandler.Invoke(false);
 			callBackHandler = null;
 		}
 
 		public void OnClickedQuit() {
-			Factory.Get<Garrovio.UI.AudioPlayer>().PlaySFX(Garrovio.UI.SFX.ButtonClick, 1f);
+			Factory.Get<Garrovio.AudioPlayer>().PlaySFX(Garrovio.SFX.ButtonClick, 1f);
 		}
 
 		public void OnConfirmQuit() {

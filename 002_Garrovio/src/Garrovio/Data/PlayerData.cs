@@ -668,7 +668,7 @@ namespace Garrovio.Data
             var currency = (BBShopItemData.Currency)(int)param.GetParameter("itemCurrency");
             int gain = (int)param.GetParameter("itemValue");
 
-            if (currency == BBShopItemData.Currency.Coins)
+            if (currency == BBShopItemData.Currency.cash)
                 AddCash(gain);
             else
                 AddPearls(gain);

@@ -153,17 +153,17 @@ namespace Garrovio.Environment
 
         public void FakeShoot()
         {
-            animationController.SetTrigger(ANIM_FAKESHOOT);
+            AnimationController.SetTrigger(ANIM_FAKESHOOT);
         }
 
         public void FakeLeft()
         {
-            animationController.SetTrigger(ANIM_FAKELEFT);
+            AnimationController.SetTrigger(ANIM_FAKELEFT);
         }
 
         public void FakeRight()
         {
-            animationController.SetTrigger(ANIM_FAKERIGHT);
+            AnimationController.SetTrigger(ANIM_FAKERIGHT);
         }
 
         public void Block()
@@ -189,16 +189,16 @@ namespace Garrovio.Environment
         public void SetResultAnim(bool win)
         {
             if (win)
-                animationController.SetTrigger(ANIM_RESULT_WIN);
+                AnimationController.SetTrigger(ANIM_RESULT_WIN);
             else
-                animationController.SetTrigger(ANIM_RESULT_LOSE);
+                AnimationController.SetTrigger(ANIM_RESULT_LOSE);
         }
 
         public void SidestepLeft(bool useShort, OnMoveEnd movementEndDelegate, float speed)
         {
             currentMovementDirection = MovementDirection.LEFT;
 
-            animationController.SetFloat(ANIM_SIDESTEP_SPEED, speed);
+            AnimationController.SetFloat(ANIM_SIDESTEP_SPEED, speed);
 
             SetTargetPosition(TargetPosition - (transform.right * (useShort ? SIDESTEP_SHORT_DISTANCE : SIDESTEP_DISTANCE))
                                 , (currentState != State.DEFENCE ? SIDESTEP_TIME : SIDESTEP_TIME_DEFENSIVE) / speed
@@ -213,7 +213,7 @@ namespace Garrovio.Environment
         {
             currentMovementDirection = MovementDirection.RIGHT;
 
-            animationController.SetFloat(ANIM_SIDESTEP_SPEED,  speed);
+            AnimationController.SetFloat(ANIM_SIDESTEP_SPEED,  speed);
 
             SetTargetPosition(TargetPosition + (transform.right * (useShort ? SIDESTEP_SHORT_DISTANCE : SIDESTEP_DISTANCE))
                                 , (currentState != State.DEFENCE ? SIDESTEP_TIME : SIDESTEP_TIME_DEFENSIVE) / speed
@@ -239,7 +239,7 @@ namespace Garrovio.Environment
             else
                 currentMovementDirection = MovementDirection.RIGHT;
 
-            animationController.SetFloat(ANIM_SIDESTEP_SPEED, 2f);
+            AnimationController.SetFloat(ANIM_SIDESTEP_SPEED, 2f);
             FollowEnemy(2f);
         }
 
@@ -278,14 +278,14 @@ namespace Garrovio.Environment
             switch(state)
             {
                 case State.INACTIVE:
-                    animationController.SetTrigger(ANIM_STATE_DEFAULT);
+                    AnimationController.SetTrigger(ANIM_STATE_DEFAULT);
                     break;
                 case State.DEFENCE:
-                    animationController.SetTrigger(ANIM_STATE_DEFENSIVE);
+                    AnimationController.SetTrigger(ANIM_STATE_DEFENSIVE);
                     SetFaceTarget(Vector3.back);
                     break;
                 case State.OFFENCE:
-                    animationController.SetTrigger(ANIM_STATE_OFFENSIVE);
+                    AnimationController.SetTrigger(ANIM_STATE_OFFENSIVE);
                     SetFaceTarget(Vector3.forward);
                     break;
                 case State.SPECIAL_ANIMATION:

@@ -180,7 +180,7 @@ namespace Garrovio.Environment
 			SidestepRight(false, movementEndDelegate, speed);
 		}
 
-		public void DribbleForward(Node node, OnMoveEnd movementEndDelegate)
+		public void DribbleForward(Node node, OnMoveEnd movementEndDelegate = null)
 		{
 			AnimationController.SetTrigger(ANIM_DRIBBLE_FORWARD);
 			Move(node, movementEndDelegate);

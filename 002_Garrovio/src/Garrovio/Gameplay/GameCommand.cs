@@ -1,4 +1,4 @@
-using Garrovio.Common.Singleton;
+using Common.Singleton;
 using System;
 
 namespace Garrovio.Gameplay

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Garrovio.Common.Utils;
-using Garrovio.Common.Signal;
-using Garrovio.Common.Singleton;
+using Common.Utils;
+using Common.Signal;
+using Common.Singleton;
 
 using Garrovio.Environment;
 using Garrovio.Tutorial;
-using Garrovio.Control;
+using Garrovio.Controls;
 using Garrovio.Gameplay;
 
 namespace Garrovio.Gameplay
@@ -148,7 +148,7 @@ namespace Garrovio.Gameplay
         {
             Debug.LogFormat("Initializing game\n");
 
-            GamePhase level = Garrovio.Common.Utils.Factory.Get<LevelManager>().LevelPhase;
+            GamePhase level = Common.Utils.Factory.Get<LevelManager>().LevelPhase;
 
             ChangePhase(level);
 
@@ -307,7 +307,7 @@ namespace Garrovio.Gameplay
             LoadState(newState);
             currentState = newState;
 
-            Garrovio.Common.Utils.Factory.Get<CoroutineHelper>().StartProcess(0.5f, OnTransitionEnded, gameObject);
+            Common.Utils.Factory.Get<CoroutineHelper>().StartProcess(0.5f, OnTransitionEnded, gameObject);
         }
 
         private void LoadState(GameState state)
@@ -321,32 +321,32 @@ namespace Garrovio.Gameplay
                     }
                 case GameState.DRIBBLING_PHASE:
                     {
-                        Garrovio.Common.Utils.Factory.Get<Garrovio.Controls.DribblingControls>().Activate();
+                        Common.Utils.Factory.Get<Garrovio.Controls.DribblingControls>().Activate();
                         phase = GamePhase.DRIBBLING;
                         break;
                     }
                 case GameState.SHOOTING_PHASE:
                     {
-                        Garrovio.Common.Utils.Factory.Get<Garrovio.Controls.ShootingControls>().Activate();
+                        Common.Utils.Factory.Get<Garrovio.Controls.ShootingControls>().Activate();
                         phase = GamePhase.SHOOTING;
                         break;
                     }
                 case GameState.DUNKING_PHASE:
                     {
-                        Garrovio.Common.Utils.Factory.Get<Garrovio.Controls.DunkingControls>().Activate();
+                        Common.Utils.Factory.Get<Garrovio.Controls.DunkingControls>().Activate();
                         phase = GamePhase.DUNKING;
                         break;
                     }
                 case GameState.BLOCKING_PHASE:
                     {
-                        Garrovio.Common.Utils.Factory.Get<Garrovio.Controls.BlockingControls>().Activate();
+                        Common.Utils.Factory.Get<Garrovio.Controls.BlockingControls>().Activate();
                         phase = GamePhase.BLOCKING;
                         break;
                     }
             }
             if (Factory.Has<UIManager>() && !phase.Equals(GamePhase.Invalid))
             {
-                Garrovio.Common.Utils.Factory.Get<UIManager>().Show(phase);
+                Common.Utils.Factory.Get<UIManager>().Show(phase);
             }
         }
 
@@ -361,22 +361,22 @@ namespace Garrovio.Gameplay
 
                 case GameState.DRIBBLING_PHASE:
                     {
-                        Garrovio.Common.Utils.Factory.Get<Garrovio.Controls.DribblingControls>().DeActivate();
+                        Common.Utils.Factory.Get<Garrovio.Controls.DribblingControls>().DeActivate();
                         break;
                     }
                 case GameState.SHOOTING_PHASE:
                     {
-                        Garrovio.Common.Utils.Factory.Get<Garrovio.Controls.ShootingControls>().DeActivate();
+                        Common.Utils.Factory.Get<Garrovio.Controls.ShootingControls>().DeActivate();
                         break;
                     }
                 case GameState.DUNKING_PHASE:
                     {
-                        Garrovio.Common.Utils.Factory.Get<Garrovio.Controls.DunkingControls>().DeActivate();
+                        Common.Utils.Factory.Get<Garrovio.Controls.DunkingControls>().DeActivate();
                         break;
                     }
                 case GameState.BLOCKING_PHASE:
                     {
-                        Garrovio.Common.Utils.Factory.Get<Garrovio.Controls.BlockingControls>().DeActivate();
+                        Common.Utils.Factory.Get<Garrovio.Controls.BlockingControls>().DeActivate();
                         break;
                     }
             }

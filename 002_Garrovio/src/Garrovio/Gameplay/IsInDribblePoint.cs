@@ -1,11 +1,11 @@
 using System;
 
-using Garrovio.Common.Attributes;
-using Garrovio.Common.Singleton;
-using Garrovio.Common.Utils;
+using Common.Attributes;
+using Common.Singleton;
+using Common.Utils;
 
 using Garrovio.Environment;
-using Garrovio.Control;
+using Garrovio.Controls;
 using Garrovio.Data;
 using Garrovio.Levels;
 

@@ -1,8 +1,8 @@
-using Garrovio.Common.Attributes;
+using Common.Attributes;
 using System;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using Garrovio.Control;
+using Garrovio.Controls;
 
 namespace Garrovio.Gameplay
 {

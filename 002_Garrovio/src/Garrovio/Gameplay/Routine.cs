@@ -1,9 +1,9 @@
-using Garrovio.Common.Attributes;
+using Common.Attributes;
 using System;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using Garrovio.Common.Singleton;
-using Garrovio.Control;
+using Common.Singleton;
+using Garrovio.Controls;
 
 namespace Garrovio.Gameplay
 {

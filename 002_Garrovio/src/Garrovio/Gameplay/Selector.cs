@@ -1,4 +1,4 @@
-using Garrovio.Common.Extensions;
+using Common.Extensions;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

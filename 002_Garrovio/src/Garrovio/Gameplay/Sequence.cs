@@ -1,4 +1,4 @@
-using Garrovio.Common.Attributes;
+using Common.Attributes;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -25,7 +25,7 @@ namespace Garrovio.Kernel
         private GameStateManager gameStateManager;
 
         [SerializeField]
-        private Button pauseButton;
+        private UnityEngine.UI.Button pauseButton;
 
         [SerializeField]
         private bool gamePaused;

@@ -54,7 +54,7 @@ namespace Garrovio.Kernel
 		private Sprite[] bgCollection;
 
 		[SerializeField]
-		private Button shareButton;
+		private UnityEngine.UI.Button shareButton;
 
 		[SerializeField]
 		private ResultProgress resultProgress;

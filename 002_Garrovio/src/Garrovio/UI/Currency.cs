@@ -72,7 +72,7 @@ namespace Garrovio.UI {
         }
 
         public void OnClickedAdd() {
-            Factory.Get<AudioPlayer>().PlaySFX(Garrovio.UI.SFX.ButtonClick, 1f);
+            Factory.Get<AudioPlayer>().PlaySFX(Garrovio.SFX.ButtonClick, 1f);
             S88Signals.ON_OPEN_SHOP.Dispatch();
         }
 

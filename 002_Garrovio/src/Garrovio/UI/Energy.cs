@@ -144,7 +144,7 @@ namespace Garrovio.UI {
         }
 
         public void OnClickedAddEnergy() {
-            Factory.Get<AudioPlayer>().PlaySFX(Garrovio.UI.SFX.ButtonClick, 1f);
+            Factory.Get<AudioPlayer>().PlaySFX(Garrovio.SFX.ButtonClick, 1f);
             ResolvedPlayerData().AddEnergy(1);
             UpdateDisplay();
         }

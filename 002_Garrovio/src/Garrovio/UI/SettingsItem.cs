@@ -25,7 +25,7 @@ namespace Garrovio.UI
         [SerializeField]
         private Toggle checkBox;
         [SerializeField]
-        private Button button;
+        private UnityEngine.UI.Button button;
 
         private SessionData sessionData;
 

@@ -1,0 +1,4 @@
+/*
+ * Called when something enters a FloorTrigger.
+ */
+public delegate void FloorCollisionTrigger();

@@ -1,0 +1,13 @@
+/*
+ * The pop-up windows PopUpCollectionRoot has opened, by pop-up.
+ */
+using System;
+using UnityEngine;
+
+namespace Garneto
+{
+    [Serializable]
+    public class PopUps : SerializableDictionary<Popup, GameObject>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+/*
+ * Whether GestureRecorder records the dunking gestures; sent as a signal parameter.
+ */
+namespace Garrovio
+{
+    public enum GestureFlag
+    {
+        OFF,
+        ON,
+    }
+}

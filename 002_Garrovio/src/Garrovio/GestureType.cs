@@ -1,0 +1,13 @@
+/*
+ * The touch gestures GestureHandler reports.
+ */
+namespace Garrovio
+{
+    public enum GestureType
+    {
+        TAP,
+        SWIPE,
+        LONG_PRESS,
+        PINCH,
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * A path along a Bezier curve (Bezier).
+ */
+namespace Garrovio
+{
+    public interface IBezier
+    {
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * A level's pool of pattern items (PoolItemData).
+ */
+namespace Garrovio
+{
+    public interface IPoolItemData
+    {
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * The loading screen shown between scenes (Preloader).
+ */
+namespace Garrovio.Kernel
+{
+    public interface IPreloader
+    {
+    }
+}

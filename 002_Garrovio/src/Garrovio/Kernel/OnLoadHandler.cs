@@ -1,0 +1,7 @@
+/*
+ * Called when the preloader is done (Preloader.OnPreloaderCompleted, which calls nothing yet).
+ */
+namespace Garrovio.Kernel
+{
+    public delegate void OnLoadHandler();
+}

@@ -1,0 +1,45 @@
+/*
+ * The game's sound effects, played through AudioPlayer; cut-scene data names them (SFX = "Gunshot").
+ */
+namespace Garrovio
+{
+    public enum SFX
+    {
+        ButtonClick,
+        PlayClick,
+        PlayClick2,
+        PlayClick3,
+        CutsceneClick,
+        ModeTransition1,
+        ModeTransition2,
+        SlowMoTransition,
+        SlowMoAmbience,
+        Buzzer1,
+        Buzzer2,
+        TimerTick,
+        TimerEnd,
+        Victory,
+        Defeat,
+        SecondWind,
+        PerformanceGain002,
+        DribblingStar,
+        BallBounce1,
+        BackBoard,
+        Shoot,
+        Safe,
+        Stripped,
+        HandHit1,
+        ArrowHit1,
+        ArrowGround1,
+        Gunshot,
+        DunkPattern1,
+        DunkPattern2,
+        DunkPattern3,
+        DunkPattern4,
+        DunkPattern5,
+        DunkPattern6,
+        DunkPattern7,
+        DunkPattern8,
+        DunkPatternsComplete,
+    }
+}
