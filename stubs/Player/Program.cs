@@ -19,6 +19,11 @@ namespace Player
             this.output = output;
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            if (Environment.GetEnvironmentVariable("GARROVIO_SERVER") == null)
+            {
+                // The game server stand-in's address on this machine: no run calls the code's fixed address.
+                Environment.SetEnvironmentVariable("GARROVIO_SERVER", "http://127.0.0.1:8143");
+            }
             Debug.Output = TextWriter.Null;
             Host.Reset();
             Debug.Output = output;
@@ -49,22 +54,25 @@ namespace Player
                     case "draw":
                         Host.Draw(Enumerable.Range(0, args.Length / 2).Select(i => new Vector2(N(args[2 * i]), N(args[2 * i + 1]))).ToArray());
                         break;
-                    case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), args[0], true)); break;
+                    case "key":
+                        if (!Enum.TryParse(args[0], true, out KeyCode key)) { throw new FormatException(); }
+                        Host.Key(key);
+                        break;
                     case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(args[0], UnityEngine.SceneManagement.LoadSceneMode.Additive); Host.Frame(); break;
                     case "screen": output.Write(Host.Screen()); break;
                     case "quit": return false;
                     default: output.WriteLine("> unknown command " + words[0]); break;
                 }
             }
-            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
             {
                 output.WriteLine("> bad command: " + line);
             }
             return !Host.QuitRequested;
         }
 
-        /// <summary>Ends the run as the player does on quit: PlayerPrefs are saved.</summary>
-        public void Quit() { Host.SaveOnQuit(); }
+        /// <summary>Ends the run as the player does on quit.</summary>
+        public void Quit() { Host.Quit(); }
 
         public void Run(TextReader commands)
         {

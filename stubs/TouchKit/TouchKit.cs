@@ -20,7 +20,7 @@ public static class TouchKit
         if (r == null) { return; }
         if (updater == null)
         {
-            GameObject go = new GameObject("TouchKit");
+            GameObject go = new GameObject("TouchKit") { hidden = true };
             Object.DontDestroyOnLoad(go);
             updater = go.AddComponent<Updater>();
         }

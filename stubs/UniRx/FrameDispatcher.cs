@@ -28,7 +28,7 @@ namespace UniRx
             {
                 if (instance == null)
                 {
-                    GameObject host = new GameObject("UniRx FrameDispatcher");
+                    GameObject host = new GameObject("UniRx FrameDispatcher") { hidden = true };
                     instance = host.AddComponent<FrameDispatcher>();
                 }
                 return instance;

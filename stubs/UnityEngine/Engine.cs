@@ -245,6 +245,8 @@ namespace UnityEngine
         /// <summary>One frame of 1/60 s: starts, fixed steps, Update, coroutines, LateUpdate, end of frame, destroys and scene loads.</summary>
         internal static void Frame()
         {
+            // Requests answer within the frame they are waited on, so a run does not hang on the machine's speed.
+            while (WWW.InFlight > 0) { System.Threading.Thread.Sleep(1); }
             Time.Advance();
             Input.NextFrame();
             endOfFrame = false;
@@ -416,6 +418,7 @@ namespace UnityEngine
         /// </summary>
         internal static void FillReferences(SceneData scene)
         {
+            GameObject holder = null;
             Queue<Component> work = new Queue<Component>(objects.Where(g => g.transform.root.gameObject.sceneData == scene).SelectMany(g => g.components));
             while (work.Count > 0)
             {
@@ -428,7 +431,7 @@ namespace UnityEngine
                     if (t == typeof(GameObject))
                     {
                         GameObject placeholder = new GameObject(f.Name);
-                        placeholder.transform.SetParent(c.transform, false);
+                        placeholder.transform.SetParent(Holder(ref holder), false);
                         f.SetValue(c, placeholder);
                     }
                     else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
@@ -438,7 +441,7 @@ namespace UnityEngine
                         if (existing == null)
                         {
                             GameObject placeholder = new GameObject(f.Name);
-                            placeholder.transform.SetParent(c.transform, false);
+                            placeholder.transform.SetParent(Holder(ref holder), false);
                             existing = placeholder.AddComponent(t);
                             foreach (Component added in placeholder.components) { work.Enqueue(added); }
                         }
@@ -446,6 +449,12 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+        /// <summary>The scene's hidden root that keeps its placeholders, unloaded with it.</summary>
+        private static Transform Holder(ref GameObject holder)
+        {
+            if (holder == null) { holder = new GameObject("(placeholders)") { hidden = true }; }
+            return holder.transform;
         }
         #endregion
 
@@ -510,6 +519,7 @@ namespace UnityEngine
         {
             if (value == null || value is string) { return value; }
             if (value is Object o) { return map.TryGetValue(o, out Object mapped) ? mapped : o; }
+            if (value is Events.UnityEvent unityEvent) { return unityEvent.CloneFor(map); }
             if (value is Array array)
             {
                 Array copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);

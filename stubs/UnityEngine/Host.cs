@@ -38,6 +38,18 @@ namespace UnityEngine
 
         public static void Frame() { Engine.Frame(); }
 
+        /// <summary>
+        /// Makes an object of the scene being built a prefab asset: kept out of the scene's hierarchy, inactive
+        /// and unseen, ready to be instantiated; it goes when its scene unloads.
+        /// </summary>
+        public static T Asset<T>(T obj) where T : Object
+        {
+            GameObject go = obj as GameObject ?? ((Component)(Object)obj).gameObject;
+            GameObject assets = new GameObject("(assets)") { hidden = true, active = false };
+            go.transform.SetParent(assets.transform, false);
+            return obj;
+        }
+
         public static void Wait(float seconds)
         {
             int frames = (int)Math.Round(seconds / Time.FrameLength);
@@ -76,18 +88,31 @@ namespace UnityEngine
             Play();
         }
 
-        public static void SaveOnQuit() { PlayerPrefs.Save(); }
+        /// <summary>Ends the run as the player does on quit: every object gets OnDisable and OnDestroy, PlayerPrefs are saved.</summary>
+        public static void Quit()
+        {
+            foreach (GameObject root in Engine.AllObjects().Where(g => g.transform.parent == null)) { Engine.DestroyNow(root); }
+            PlayerPrefs.Save();
+        }
 
         private static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
-        /// <summary>Presses the active button whose GameObject is NAME, or whose path ends with NAME (A/B).</summary>
+        /// <summary>Presses the active button (or toggle) whose GameObject is NAME, or whose path ends with NAME (A/B).</summary>
         public static bool Click(string name)
         {
-            Button button = Engine.AllObjects().Where(g => g.activeInHierarchy)
-                .Select(g => g.GetComponent<Button>()).Where(b => b != null && b.isActiveAndEnabled)
+            Selectable target = Engine.AllObjects().Where(g => g.activeInHierarchy && !g.transform.root.gameObject.hidden)
+                .Select(g => (Selectable)g.GetComponent<Button>() ?? g.GetComponent<Toggle>()).Where(b => b != null && b.isActiveAndEnabled)
                 .FirstOrDefault(b => b.name == name || PathOf(b.transform).EndsWith("/" + name));
-            if (button == null) { return false; }
-            button.Press();
+            if (target == null) { return false; }
+            try
+            {
+                if (target is Button button) { button.Press(); } else { ((Toggle)target).Press(); }
+            }
+            catch (Exception e)
+            {
+                // the event system logs what a click's handler throws, and the game goes on
+                Debug.LogException(e);
+            }
             Engine.Frame();
             return true;
         }

@@ -82,6 +82,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true;
+        /// <summary>The engine's own objects (placeholders, the assets' dispatchers): no scene lists or shows them.</summary>
+        internal bool hidden;
         internal SceneManagement.SceneData sceneData;
         private readonly Transform ownTransform;
 

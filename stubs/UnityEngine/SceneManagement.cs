@@ -28,6 +28,11 @@ namespace UnityEngine.SceneManagement
 
         public GameObject[] GetRootGameObjects()
         {
+            return AllRoots().Where(g => !g.hidden).ToArray();
+        }
+
+        internal GameObject[] AllRoots()
+        {
             SceneData me = data;
             return Engine.AllObjects().Where(g => g.transform.parent == null && g.sceneData == me).ToArray();
         }
@@ -92,7 +97,7 @@ namespace UnityEngine.SceneManagement
         public static bool UnloadScene(Scene scene)
         {
             if (!scene.isLoaded) { return false; }
-            foreach (GameObject root in scene.GetRootGameObjects()) { Engine.DestroyNow(root); }
+            foreach (GameObject root in scene.AllRoots()) { Engine.DestroyNow(root); }
             scene.data.loaded = false;
             loaded.Remove(scene.data);
             if (ActiveSceneData == scene.data) { ActiveSceneData = loaded.FirstOrDefault(); }
@@ -135,7 +140,7 @@ namespace UnityEngine.SceneManagement
                 {
                     Engine.building = null;
                 }
-                Engine.Awaken(new Scene(data).GetRootGameObjects());
+                Engine.Awaken(new Scene(data).AllRoots());
                 load.op.isDone = true;
             }
         }

@@ -22,7 +22,8 @@ namespace Garneto
     public class BarangayDataHandler : MonoBehaviour
     {
         //Server dlay DNS Address
-		public const string API_URL = "http://203.0.113.10";
+		// The game server's address; the setting GARROVIO_SERVER points it elsewhere (the connection probe too).
+		public static readonly string API_URL = Environment.GetEnvironmentVariable("GARROVIO_SERVER") ?? "http://203.0.113.10";
 
         //Shop Roots
 		public const string API_KEY_VALUE = "YOUR_API_KEY";
@@ -270,7 +271,7 @@ namespace Garneto
             checkPlayerData.AddAction(new FsmDelegateAction(checkPlayerData, (FSMState owner) =>
             {
                 Debug.LogWarning("apiFSM::Check PlayerData State\n");
-                Factory.Get<UserDataHandler>().LoadPlayerData();
+                Factory.Get<UserDataHandler>().StartUserData();
                 owner.SendEvent(CONTINUE);
             }));
 
@@ -738,7 +739,7 @@ namespace Garneto
 
 		void GetPlayerInformation()
         {
-			Factory.Get<UserDataHandler>().LoadPlayerData();
+			Factory.Get<UserDataHandler>().StartUserData();
 
             if (HasConnection == true && offlineMode == false)
             {
@@ -1373,7 +1374,7 @@ namespace Garneto
             }
             else
             {
-                fsm.SendEvent(FINISHED);
+                fsm.SendEvent(idleDone ? FINISHED : CONTINUE);
             }
         }
 
@@ -1803,7 +1804,7 @@ namespace Garneto
         #region "Internet Connectivity"
         public void InternetConnection()
         {
-            WWW request = new WWW("http://google.com");
+            WWW request = new WWW(Environment.GetEnvironmentVariable("GARROVIO_SERVER") ?? "http://google.com");
             if(offlineMode == false)
             {
 

@@ -63,6 +63,7 @@ namespace Garneto
 				if (popUps[popUp] != null)
 				{
 					popUps[popUp].SetActive(true);
+					if (deferred != null) { deferred.Resolve(); }
 					yield break;
 				}
 				else

@@ -1,11 +1,16 @@
 /*
  * Root of the System scene, the first one loaded, which stays for the whole run with the services. It
- * answers the SystemCamera query and starts the scene flow with the splash.
+ * answers the SystemCamera, CurrentScene and PreviousScene queries, registers the plain services, and runs
+ * the scene flow: one screen scene at a time (splash, main menu, level map, settings, shop, cut scene,
+ * level, results), the top bar above them, each navigation signal loading the next screen.
  */
 using UnityEngine;
 
 using Common.Query;
 using Common.Signal;
+using Common.Utils;
+using Garrovio;
+using Garrovio.Data;
 using uPromise;
 
 namespace Garneto
@@ -15,11 +20,22 @@ namespace Garneto
         [SerializeField]
         private Camera systemCamera;
 
+        private EScene currentScene = EScene.Splash;
+        private EScene previousScene = EScene.Splash;
+        /// <summary>The screen that Settings and Shop return to.</summary>
+        private EScene returnScene = EScene.MainMenu;
+
         protected override void Awake()
         {
             sceneType = EScene.System;
 
             QuerySystem.RegisterResolver("SystemCamera", (request, result) => result.Set(systemCamera));
+            QuerySystem.RegisterResolver("CurrentScene", (request, result) => result.Set(currentScene));
+            QuerySystem.RegisterResolver("PreviousScene", (request, result) => result.Set(previousScene));
+
+            Factory.Register(new IAPManager());
+            Factory.Register(new UnityIAP());
+            Factory.Register(new UnityAnalytics());
 
             base.Awake();
         }
@@ -29,21 +45,130 @@ namespace Garneto
             base.Start();
 
             S88Signals.ON_SPLASH_DONE.AddListener(OnSplashDone);
+            S88Signals.ON_START_PRELOAD.AddListener(OnStartPreload);
+            S88Signals.ON_MAIN_MENU_DONE.AddListener(OnShowLevelMap);
+            S88Signals.ON_LOAD_MAIN_MENU_FROM_LEVEL_SELECTION.AddListener(OnShowMainMenu);
+            S88Signals.ON_OPEN_SETTINGS.AddListener(OnOpenSettings);
+            S88Signals.ON_EXIT_SETTINGS.AddListener(OnExitScreen);
+            S88Signals.ON_CLOSE_POPUP_SETTINGS.AddListener(OnClosePopupSettings);
+            S88Signals.ON_OPEN_SHOP.AddListener(OnOpenShop);
+            S88Signals.ON_EXIT_SHOP.AddListener(OnExitScreen);
+            S88Signals.ON_POPUP_SHOP_IAP.AddListener(OnPopupShopIAP);
 
+            this.LoadAdditivePromise<Garrovio.Kernel.Preloader>(EScene.Preloader);
             this.LoadAdditivePromise<SplashRoot>(EScene.Splash);
         }
 
         protected override void OnDestroy()
         {
             S88Signals.ON_SPLASH_DONE.RemoveListener(OnSplashDone);
+            S88Signals.ON_START_PRELOAD.RemoveListener(OnStartPreload);
+            S88Signals.ON_MAIN_MENU_DONE.RemoveListener(OnShowLevelMap);
+            S88Signals.ON_LOAD_MAIN_MENU_FROM_LEVEL_SELECTION.RemoveListener(OnShowMainMenu);
+            S88Signals.ON_OPEN_SETTINGS.RemoveListener(OnOpenSettings);
+            S88Signals.ON_EXIT_SETTINGS.RemoveListener(OnExitScreen);
+            S88Signals.ON_CLOSE_POPUP_SETTINGS.RemoveListener(OnClosePopupSettings);
+            S88Signals.ON_OPEN_SHOP.RemoveListener(OnOpenShop);
+            S88Signals.ON_EXIT_SHOP.RemoveListener(OnExitScreen);
+            S88Signals.ON_POPUP_SHOP_IAP.RemoveListener(OnPopupShopIAP);
             QuerySystem.RemoveResolver("SystemCamera");
+            QuerySystem.RemoveResolver("CurrentScene");
+            QuerySystem.RemoveResolver("PreviousScene");
+            Factory.Clean<IAPManager>();
+            Factory.Clean<UnityIAP>();
+            Factory.Clean<UnityAnalytics>();
 
             base.OnDestroy();
         }
 
+        /// <summary>Replaces the current screen with the next one and sets the top bar for it.</summary>
+        private Promise Show(EScene next, string topBar)
+        {
+            Debug.LogFormat("[GARNETO] SystemRoot::Show Scene:{0} From:{1}\n", next, currentScene);
+
+            UnloadScene(currentScene);
+            previousScene = currentScene;
+            currentScene = next;
+            if (next != EScene.Settings && next != EScene.Shop)
+            {
+                returnScene = next;
+            }
+
+            return this.LoadAdditivePromise<S88Scene>(next).Then(_ =>
+            {
+                if (Factory.Has<TopBarRoot>())
+                {
+                    Factory.Get<TopBarRoot>().SendFSMEvent(topBar);
+                }
+            });
+        }
+
+        #region Signals
         private void OnSplashDone(ISignalParameters parameters)
         {
             Debug.LogFormat("[GARNETO] SystemRoot::OnSplashDone\n");
+
+            // the connection probe has had the splash's time: the boot sync goes on
+            Factory.Get<BarangayDataHandler>().SignalUpdateContinue();
         }
+
+        private void OnStartPreload(ISignalParameters parameters)
+        {
+            this.LoadAdditivePromise<TopBarRoot>(EScene.Topbar).Then(_ => OnShowMainMenu(parameters));
+        }
+
+        private void OnShowMainMenu(ISignalParameters parameters)
+        {
+            Show(EScene.MainMenu, "EnergyTopbar").Then(_ => Factory.Get<TopBarRoot>().SetTitle(string.Empty));
+        }
+
+        private void OnShowLevelMap(ISignalParameters parameters)
+        {
+            Show(EScene.LevelMapSelection, "BackTopBar").Then(_ => Factory.Get<TopBarRoot>().SetEpisodeTitle());
+        }
+
+        private void OnOpenSettings(ISignalParameters parameters)
+        {
+            if (currentScene == EScene.GameKernel)
+            {
+                Factory.Get<TopBarRoot>().PopupSettings(true);
+                Factory.Get<TopBarRoot>().SendFSMEvent("popupTop");
+                this.LoadAdditivePromise<SettingsRoot>(EScene.Settings);
+                return;
+            }
+
+            Show(EScene.Settings, "BackTopBar").Then(_ => Factory.Get<TopBarRoot>().SetTitle("Settings"));
+        }
+
+        private void OnClosePopupSettings(ISignalParameters parameters)
+        {
+            UnloadScene(EScene.Settings);
+            Factory.Get<TopBarRoot>().PopupSettings(false);
+            Factory.Get<TopBarRoot>().SendFSMEvent("EmptyState");
+        }
+
+        private void OnOpenShop(ISignalParameters parameters)
+        {
+            Show(EScene.Shop, "BackTopBar").Then(_ => Factory.Get<TopBarRoot>().SetTitle("Shop"));
+        }
+
+        /// <summary>Leaving Settings or the Shop returns to the screen they were opened from.</summary>
+        private void OnExitScreen(ISignalParameters parameters)
+        {
+            if (returnScene == EScene.LevelMapSelection)
+            {
+                OnShowLevelMap(parameters);
+            }
+            else
+            {
+                OnShowMainMenu(parameters);
+            }
+        }
+
+        private void OnPopupShopIAP(ISignalParameters parameters)
+        {
+            this.LoadAdditivePromise<PopupIAPScript>(EScene.PopupIAP);
+        }
+        #endregion
     }
 }

@@ -120,7 +120,7 @@ namespace Garneto
                         long remainder = elapsedSeconds % ENERGY_REGEN_RATE;
                         long totalEnergyRestored = (elapsedSeconds - remainder) / ENERGY_REGEN_RATE;
                         timeKeeper.SaveEpoch(epoch);
-                        ResolvedPlayerData().Energy.Value += (int)totalEnergyRestored;
+                        ResolvedPlayerData().AddEnergy((int)totalEnergyRestored);
 
                         if (Factory.Get<BarangayDataHandler>().getIdle == true)
                             Factory.Get<BarangayDataHandler>().SignalUpdatePlayerUpdate();

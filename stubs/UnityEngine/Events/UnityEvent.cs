@@ -14,6 +14,19 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (UnityAction call in listeners.ToArray()) { call(); } }
+
+        /// <summary>A clone's event: each call on an object of the cloned hierarchy is made on its copy.</summary>
+        internal UnityEvent CloneFor(Dictionary<Object, Object> map)
+        {
+            UnityEvent copy = (UnityEvent)System.Activator.CreateInstance(GetType());
+            foreach (UnityAction call in listeners)
+            {
+                copy.listeners.Add(call.Target is Object target && map.TryGetValue(target, out Object mapped)
+                    ? (UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), mapped, call.Method)
+                    : call);
+            }
+            return copy;
+        }
     }
 
     public class UnityEvent<T0>

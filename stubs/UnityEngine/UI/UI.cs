@@ -55,6 +55,12 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
+
+        /// <summary>What a press on the toggle does: the host calls it for `click`.</summary>
+        public void Press()
+        {
+            if (isActiveAndEnabled && interactable) { isOn = !isOn; }
+        }
         private bool on = true;
         public bool isOn
         {

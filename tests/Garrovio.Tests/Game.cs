@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Garrovio.Tests
+{
+    /// <summary>A Player session on a fresh data folder, with the game server pointed at a closed port here.</summary>
+    public sealed class Game
+    {
+        public readonly StringWriter Log = new StringWriter();
+        public readonly string Data;
+        public Player.Session Session;
+
+        public Game(string data = null)
+        {
+            Data = data ?? Directory.CreateTempSubdirectory("garrovio").FullName;
+            System.Environment.SetEnvironmentVariable("GARROVIO_DATA", Data);
+            System.Environment.SetEnvironmentVariable("GARROVIO_SERVER", "http://127.0.0.1:9");
+            Session = new Player.Session(Log);
+        }
+
+        public Game Run(params string[] commands)
+        {
+            foreach (string command in commands) { Session.Execute(command); }
+            return this;
+        }
+
+        /// <summary>Boots offline through the splash and the InternetBlocker to the main menu.</summary>
+        public Game Boot() { return Run("wait 12", "click Continue", "wait 3"); }
+
+        public string Screen { get { return Host.Screen(); } }
+
+        /// <summary>Quits and starts the program again on the same data folder.</summary>
+        public Game Restart()
+        {
+            Session.Quit();
+            return new Game(Data);
+        }
+    }
+}
