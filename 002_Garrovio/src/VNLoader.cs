@@ -113,7 +113,8 @@ public class VNJsonReader : MonoBehaviour
     }
 	
 	public RetrieveCutSceneData getCutSceneData(string segmentType){
-		return segmentCollection[segmentType];
+		RetrieveCutSceneData data;
+		return segmentCollection.TryGetValue(segmentType, out data) ? data : null;
 	}
 
 	private void loadJSONFile(){

@@ -235,9 +235,10 @@ namespace UnityEngine
 
     public class WaitForEndOfFrame : YieldInstruction { }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation : YieldInstruction, IPending
     {
         public bool isDone { get; internal set; }
+        bool IPending.Done { get { return isDone; } }
         public float progress { get { return isDone ? 1f : 0.5f; } }
         public bool allowSceneActivation { get; set; } = true;
     }

@@ -54,6 +54,9 @@ namespace Garneto
             S88Signals.ON_OPEN_SHOP.AddListener(OnOpenShop);
             S88Signals.ON_EXIT_SHOP.AddListener(OnExitScreen);
             S88Signals.ON_POPUP_SHOP_IAP.AddListener(OnPopupShopIAP);
+            S88Signals.ON_LOAD_LEVEL_FROM_LEVEL_SELECTION.AddListener(OnShowCutScene);
+            S88Signals.ON_SHOW_POST_CUT_SCENE.AddListener(OnShowCutScene);
+            S88Signals.ON_LOAD_LEVEL_FROM_CUT_SCENE.AddListener(OnLoadLevel);
 
             this.LoadAdditivePromise<Garrovio.Kernel.Preloader>(EScene.Preloader);
             this.LoadAdditivePromise<SplashRoot>(EScene.Splash);
@@ -71,6 +74,9 @@ namespace Garneto
             S88Signals.ON_OPEN_SHOP.RemoveListener(OnOpenShop);
             S88Signals.ON_EXIT_SHOP.RemoveListener(OnExitScreen);
             S88Signals.ON_POPUP_SHOP_IAP.RemoveListener(OnPopupShopIAP);
+            S88Signals.ON_LOAD_LEVEL_FROM_LEVEL_SELECTION.RemoveListener(OnShowCutScene);
+            S88Signals.ON_SHOW_POST_CUT_SCENE.RemoveListener(OnShowCutScene);
+            S88Signals.ON_LOAD_LEVEL_FROM_CUT_SCENE.RemoveListener(OnLoadLevel);
             QuerySystem.RemoveResolver("SystemCamera");
             QuerySystem.RemoveResolver("CurrentScene");
             QuerySystem.RemoveResolver("PreviousScene");
@@ -163,6 +169,23 @@ namespace Garneto
             {
                 OnShowMainMenu(parameters);
             }
+        }
+
+        /// <summary>The level's cut scene: its characters and background are loaded, then it starts.</summary>
+        private void OnShowCutScene(ISignalParameters parameters)
+        {
+            Show(EScene.VisualNovel, "EmptyState").Then(_ =>
+            {
+                VNRoot vn = GetScene<VNRoot>(EScene.VisualNovel);
+                return vn.LoadCharacterActionsPromise()
+                    .Then(__ => vn.LoadVNBackgroundPromise())
+                    .Then(__ => Factory.Get<VNManager>().StartVN());
+            });
+        }
+
+        private void OnLoadLevel(ISignalParameters parameters)
+        {
+            Show(EScene.GameKernel, "EmptyState");
         }
 
         private void OnPopupShopIAP(ISignalParameters parameters)

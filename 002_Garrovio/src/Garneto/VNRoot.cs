@@ -147,10 +147,13 @@ namespace Garneto
 
             string bgName = retrieveedData.segmentBG;
 
-            AsyncOperation operation = SceneManager.LoadSceneAsync(bgName, LoadSceneMode.Additive);
-            yield return operation;
-            yield return new WaitForEndOfFrame();
-            SceneManager.UnloadScene(bgName);
+            if (bgName != "NO_BG")
+            {
+                AsyncOperation operation = SceneManager.LoadSceneAsync(bgName, LoadSceneMode.Additive);
+                yield return operation;
+                yield return new WaitForEndOfFrame();
+                SceneManager.UnloadScene(bgName);
+            }
             // bgCollection is read after the load, so a sprite given to SetBGSprite during it is
             // what VNManager receives.
             vnManager.SetBG(bgCollection);
