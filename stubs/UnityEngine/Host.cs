@@ -102,7 +102,7 @@ namespace UnityEngine
         {
             Selectable target = Engine.AllObjects().Where(g => g.activeInHierarchy && !g.transform.root.gameObject.hidden)
                 .Select(g => (Selectable)g.GetComponent<Button>() ?? g.GetComponent<Toggle>()).Where(b => b != null && b.isActiveAndEnabled)
-                .FirstOrDefault(b => b.name == name || PathOf(b.transform).EndsWith("/" + name));
+                .FirstOrDefault(b => b.name == name || PathOf(b.transform) == name || PathOf(b.transform).EndsWith("/" + name));
             if (target == null) { return false; }
             try
             {

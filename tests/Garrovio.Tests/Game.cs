@@ -13,6 +13,9 @@ namespace Garrovio.Tests
 
         public Game(string data = null)
         {
+            // the previous test's program ends in its own data folder
+            Debug.Output = TextWriter.Null;
+            Host.Quit();
             Data = data ?? Directory.CreateTempSubdirectory("garrovio").FullName;
             System.Environment.SetEnvironmentVariable("GARROVIO_DATA", Data);
             System.Environment.SetEnvironmentVariable("GARROVIO_SERVER", "http://127.0.0.1:9");

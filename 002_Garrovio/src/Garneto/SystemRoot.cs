@@ -57,6 +57,7 @@ namespace Garneto
             S88Signals.ON_LOAD_LEVEL_FROM_LEVEL_SELECTION.AddListener(OnShowCutScene);
             S88Signals.ON_SHOW_POST_CUT_SCENE.AddListener(OnShowCutScene);
             S88Signals.ON_LOAD_LEVEL_FROM_CUT_SCENE.AddListener(OnLoadLevel);
+            S88Signals.ON_EXIT_CINEMATIC.AddListener(OnExitCinematic);
 
             this.LoadAdditivePromise<Garrovio.Kernel.Preloader>(EScene.Preloader);
             this.LoadAdditivePromise<SplashRoot>(EScene.Splash);
@@ -77,6 +78,7 @@ namespace Garneto
             S88Signals.ON_LOAD_LEVEL_FROM_LEVEL_SELECTION.RemoveListener(OnShowCutScene);
             S88Signals.ON_SHOW_POST_CUT_SCENE.RemoveListener(OnShowCutScene);
             S88Signals.ON_LOAD_LEVEL_FROM_CUT_SCENE.RemoveListener(OnLoadLevel);
+            S88Signals.ON_EXIT_CINEMATIC.RemoveListener(OnExitCinematic);
             QuerySystem.RemoveResolver("SystemCamera");
             QuerySystem.RemoveResolver("CurrentScene");
             QuerySystem.RemoveResolver("PreviousScene");
@@ -186,6 +188,11 @@ namespace Garneto
         private void OnLoadLevel(ISignalParameters parameters)
         {
             Show(EScene.GameKernel, "EmptyState");
+        }
+
+        private void OnExitCinematic(ISignalParameters parameters)
+        {
+            UnloadScene(EScene.Cinematic);
         }
 
         private void OnPopupShopIAP(ISignalParameters parameters)

@@ -1,0 +1,48 @@
+using Common.Utils;
+using Garrovio.Data;
+using Xunit;
+
+namespace Garrovio.Tests
+{
+    public class MapTests
+    {
+        private static Game ToMap() { return new Game().Boot().Run("click Play", "wait 3"); }
+
+        [Fact]
+        public void MapUnlocksLevelOneShowsItsBoardAndPlayPaysEnergyForTheCutScene()
+        {
+            Game game = ToMap();
+            Assert.Contains("Title [text \"Level 1: Dribbling\"]", game.Screen);
+            Assert.Contains("Energy [text \"1\"]", game.Screen);
+            game.Run("click level002/Select");
+            Assert.Contains("LOCKED! Title:Level 2", game.Log.ToString());
+
+            game.Run("click InfoBoard/Play", "wait 3");
+            Assert.Equal(5, Factory.Get<PlayerData>().Energy.Value);
+            Assert.Contains("Scene VisualNovel", game.Screen);
+            Assert.DoesNotContain("Scene LevelMapSelection", game.Screen);
+        }
+
+        [Fact]
+        public void PlayWithoutEnergyOpensTheRefillWindow()
+        {
+            Game game = ToMap();
+            Factory.Get<PlayerData>().DeductEnergy(6);
+            game.Run("click InfoBoard/Play", "wait 2");
+            Assert.Contains("RefillWindow", game.Screen);
+            Assert.Contains("Scene LevelMapSelection", game.Screen);
+        }
+
+        [Fact]
+        public void CutSceneShowsEachLineThenGoesOnToTheLevel()
+        {
+            Game game = ToMap().Run("click InfoBoard/Play", "wait 3");
+            Assert.Contains("Line [text \"Today we work on dribbling.\"]", game.Screen);
+            game.Run("click Next", "wait 1");
+            Assert.DoesNotContain("Today we work on dribbling.", game.Screen);
+            game.Run("click Next", "wait 1", "click Next", "wait 2");
+            Assert.Contains("Scene GameKernel", game.Screen);
+            Assert.DoesNotContain("Scene VisualNovel", game.Screen);
+        }
+    }
+}
