@@ -26,7 +26,7 @@ namespace Facebook.Unity
             string mediaSource,
             Action<object> callback)
         {
-            Console.WriteLine(
+            UnityEngine.Debug.LogFormat(
                 "FB.FeedShare (not shared: no Facebook sign-in): to={0} link={1} name={2} caption={3} description={4} picture={5} mediaSource={6}",
                 toId, link, linkName, linkCaption, linkDescription, picture, mediaSource);
         }

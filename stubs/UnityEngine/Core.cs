@@ -17,7 +17,7 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get; set; } = FrameLength;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         internal static float fixedAccumulator;
@@ -26,7 +26,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             deltaTime = unscaledDeltaTime = time = unscaledTime = fixedAccumulator = levelLoadTime = 0f;
-            fixedDeltaTime = 0.02f;
+            fixedDeltaTime = FrameLength;
             timeScale = 1f;
             frameCount = 0;
         }

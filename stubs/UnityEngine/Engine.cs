@@ -428,11 +428,12 @@ namespace UnityEngine
                 {
                     Type t = f.FieldType;
                     if (f.GetValue(c) is Object o && !ReferenceEquals(o, null)) { continue; }
-                    if (t == typeof(GameObject))
+                    if (t == typeof(GameObject) || typeof(Transform).IsAssignableFrom(t))
                     {
+                        // every object has a transform: a transform reference gets an object of its own
                         GameObject placeholder = new GameObject(f.Name);
                         placeholder.transform.SetParent(Holder(ref holder), false);
-                        f.SetValue(c, placeholder);
+                        f.SetValue(c, t == typeof(GameObject) ? (object)placeholder : placeholder.transform);
                     }
                     else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
                     {

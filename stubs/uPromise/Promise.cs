@@ -247,7 +247,7 @@ namespace uPromise
             }
             catch (Exception e)
             {
-                Console.Error.WriteLine("uPromise: a callback threw: " + e);
+                UnityEngine.Debug.LogException(e);
                 return e;
             }
         }

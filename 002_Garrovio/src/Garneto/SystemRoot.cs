@@ -5,6 +5,7 @@
  * level, results), the top bar above them, each navigation signal loading the next screen.
  */
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 using Common.Query;
 using Common.Signal;
@@ -58,6 +59,10 @@ namespace Garneto
             S88Signals.ON_SHOW_POST_CUT_SCENE.AddListener(OnShowCutScene);
             S88Signals.ON_LOAD_LEVEL_FROM_CUT_SCENE.AddListener(OnLoadLevel);
             S88Signals.ON_EXIT_CINEMATIC.AddListener(OnExitCinematic);
+            S88Signals.ON_SHOW_RESULT_FROM_CUT_SCENE.AddListener(OnShowResult);
+            S88Signals.ON_EXIT_RESULT.AddListener(OnShowLevelMap);
+            S88Signals.UNLOAD_LEVEL.AddListener(OnShowLevelMap);
+            S88Signals.RETRY_GAME.AddListener(OnLoadLevel);
 
             this.LoadAdditivePromise<Garrovio.Kernel.Preloader>(EScene.Preloader);
             this.LoadAdditivePromise<SplashRoot>(EScene.Splash);
@@ -79,6 +84,10 @@ namespace Garneto
             S88Signals.ON_SHOW_POST_CUT_SCENE.RemoveListener(OnShowCutScene);
             S88Signals.ON_LOAD_LEVEL_FROM_CUT_SCENE.RemoveListener(OnLoadLevel);
             S88Signals.ON_EXIT_CINEMATIC.RemoveListener(OnExitCinematic);
+            S88Signals.ON_SHOW_RESULT_FROM_CUT_SCENE.RemoveListener(OnShowResult);
+            S88Signals.ON_EXIT_RESULT.RemoveListener(OnShowLevelMap);
+            S88Signals.UNLOAD_LEVEL.RemoveListener(OnShowLevelMap);
+            S88Signals.RETRY_GAME.RemoveListener(OnLoadLevel);
             QuerySystem.RemoveResolver("SystemCamera");
             QuerySystem.RemoveResolver("CurrentScene");
             QuerySystem.RemoveResolver("PreviousScene");
@@ -95,6 +104,10 @@ namespace Garneto
             Debug.LogFormat("[GARNETO] SystemRoot::Show Scene:{0} From:{1}\n", next, currentScene);
 
             UnloadScene(currentScene);
+            if (currentScene == EScene.GameKernel)
+            {
+                UnloadLevelScenes();
+            }
             previousScene = currentScene;
             currentScene = next;
             if (next != EScene.Settings && next != EScene.Shop)
@@ -109,6 +122,20 @@ namespace Garneto
                     Factory.Get<TopBarRoot>().SendFSMEvent(topBar);
                 }
             });
+        }
+
+        /// <summary>The scenes the level loaded besides its kernel (environment, controls, transitions...).</summary>
+        private void UnloadLevelScenes()
+        {
+            string[] stay = { EScene.System.ToString(), EScene.Preloader.ToString(), EScene.Topbar.ToString() };
+            for (int i = SceneManager.sceneCount - 1; i >= 0; i--)
+            {
+                Scene scene = SceneManager.GetSceneAt(i);
+                if (System.Array.IndexOf(stay, scene.name) < 0)
+                {
+                    SceneManager.UnloadScene(scene);
+                }
+            }
         }
 
         #region Signals
@@ -188,6 +215,11 @@ namespace Garneto
         private void OnLoadLevel(ISignalParameters parameters)
         {
             Show(EScene.GameKernel, "EmptyState");
+        }
+
+        private void OnShowResult(ISignalParameters parameters)
+        {
+            Show(EScene.Result, "EnergyTopbar");
         }
 
         private void OnExitCinematic(ISignalParameters parameters)

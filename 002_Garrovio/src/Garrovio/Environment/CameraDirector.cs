@@ -8,6 +8,7 @@ namespace Garrovio.Environment
         #region Const
 
         const string CAM_INTRO_TRIGGER = "PlayIntro";
+        const float CAM_INTRO_DURATION = 1.5f;
 
         const string CAM_DUNK_RESET = "Reset";
         const string CAM_DUNK_RUNINTRO = "StartDunkIntro";
@@ -97,6 +98,9 @@ namespace Garrovio.Environment
                     break;
                 }
             }
+
+            // the intro clip's end event, sent when the clip would end
+            Factory.Get<CoroutineHelper>().StartProcess(CAM_INTRO_DURATION, GameSignals.OnIntroCameraEnded.Dispatch, gameObject);
         }
 
         public void SetIntroPosition (bool offensive)

@@ -1,0 +1,67 @@
+using System.Linq;
+using System.Reflection;
+using Common.Utils;
+using Garrovio.Data;
+using Xunit;
+
+namespace Garrovio.Tests
+{
+    public class LevelTests
+    {
+        /// <summary>Boots, opens the map with the given levels playable, and plays one through its cut scene.</summary>
+        public static Game Play(string level, params string[] unlocked)
+        {
+            Game game = new Game().Boot();
+            foreach (string name in unlocked) { Factory.Get<PlayerData>().CreateNextLevel(name, Status.Unlocked); }
+            game.Run("click Play", "wait 3", "click " + level + "/Select", "wait 1", "click InfoBoard/Play", "wait 3");
+            while (game.Screen.Contains("Scene VisualNovel")) { game.Run("click Next", "wait 1"); }
+            return game.Run("wait 6");
+        }
+
+        /// <summary>A swipe up as long as the shooting meter's target asks (a make), or far off it (a miss).</summary>
+        public static Game Shoot(Game game, bool make)
+        {
+            UIPanelShooting panel = Factory.Get<UIPanelShooting>();
+            float target = (float)typeof(UIPanelShooting).GetField("target", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+            float length = make ? target * 540f : (target > 0.5f ? 10f : 530f);
+            return game.Run("swipe 960 100 960 " + (100f + length).ToString(System.Globalization.CultureInfo.InvariantCulture), "wait 8");
+        }
+
+        [Fact]
+        public void ShootingLevelStartsWithItsHud()
+        {
+            Game game = Play("level002", "level002");
+            string screen = game.Screen;
+            Assert.Equal(5, screen.Split('\n').Count(l => l.Contains("Ball(Clone)")));
+            Assert.Contains("Scene EnvironmentTraining", screen);
+            Assert.Contains("Shooting", screen);
+            Assert.Equal(Gameplay.GamePhase.SHOOTING, Gameplay.GameStateManager.Instance.CurrentPhase);
+            Assert.DoesNotContain("Exception", game.Log.ToString());
+        }
+
+        [Fact]
+        public void ARightSwipeScoresAndAFarOffOneLosesABall()
+        {
+            Game game = Play("level002", "level002");
+            Shoot(game, true);
+            Assert.Equal(1, Factory.Get<SessionData>().PerformanceCount);
+            Shoot(game, false);
+            Assert.Equal(1, Factory.Get<SessionData>().PerformanceCount);
+            Assert.Equal(4, Factory.Get<SessionData>().BallCount);
+        }
+
+        [Fact]
+        public void ThreeStarsShowTheResultPayTheRewardsAndUnlockTheNextLevel()
+        {
+            Game game = Play("level002", "level002");
+            int cash = Factory.Get<PlayerData>().Cash.Value;
+            for (int i = 0; i < 12 && !game.Screen.Contains("Scene VisualNovel"); i++) { Shoot(game, true); }
+            while (game.Screen.Contains("Scene VisualNovel")) { game.Run("click Next", "wait 1"); }
+            game.Run("wait 3");
+            Assert.Contains("Scene Result", game.Screen);
+            Assert.Equal(Status.ThreeStar, Factory.Get<PlayerData>().GetProgressionData("level002").starsAcquired);
+            Assert.True(Factory.Get<PlayerData>().Cash.Value > cash);
+            Assert.True(Factory.Get<PlayerData>().HasProgression("level003"));
+        }
+    }
+}
