@@ -55,7 +55,7 @@ public class BBShopItem : MonoBehaviour
 
 	bool canAfford {
 		get{ 
-			return Factory.Get<PlayerData> ().cash.Value < itemData.itemPrice ? false : true;
+			return (itemData.currency == BBShopItemData.Currency.pearls ? Factory.Get<PlayerData> ().pearls.Value : Factory.Get<PlayerData> ().cash.Value) < itemData.itemPrice ? false : true;
 		}
 	}
 

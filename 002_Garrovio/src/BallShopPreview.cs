@@ -36,7 +36,7 @@ public class BallShopPreview : MonoBehaviour {
 
 		myBall = Instantiate (Factory.Get<BallDataManager>().GetBallData(ballType).BallPrefab, this.transform.position, Quaternion.identity) as GameObject;
 
-			currentBall = BallType.DEFAULT;
+			currentBall = ballType;
 
 			myBall.transform.SetParent (ballJoint);
 			myBall.transform.localScale = Vector3.one;

@@ -63,6 +63,7 @@ public class ShopDataRetriever : MonoBehaviour {
     IEnumerator waitSetup()
     {
         yield return null;
+        softShopItems = Common.Utils.Factory.Get<Garneto.BarangayDataHandler>().getSoftCurrencyItem;
         if (Common.Utils.Factory.Has<BallShopPreview>() && softShopItems != null)
         {
             SaveToJSON();

@@ -7,6 +7,8 @@ using UnityEngine.UI;
 public class ShopWindowManager : MonoBehaviour
 {
     const string TRANSACTION_SUCCESS = "Transaction Success";
+    const string TRANSACTION_INSUFFICIENT = "Insufficient Funds";
+    const string TRANSACTION_LOCKED = "Item Locked";
 
     [SerializeField]
     private GameObject windowTransaction;
@@ -54,7 +56,7 @@ public class ShopWindowManager : MonoBehaviour
     {
         myData = p_selectedItem.GetComponent<BBShopItem>().getItemData;
 
-        if (windowSelected == WindowType.Transaction)
+        if (windowSelected == WindowType.Transaction || windowSelected == WindowType.Purchase)
         {
             windowTransaction.SetActive(true);
             labelPrice.text = myData.itemPrice.ToString();
@@ -73,12 +75,14 @@ public class ShopWindowManager : MonoBehaviour
         }
         else
         {
-            itemName.text = TRANSACTION_SUCCESS;
+            windowTransaction.SetActive(true);
+            itemName.text = windowSelected == WindowType.Insufficient ? TRANSACTION_INSUFFICIENT : windowSelected == WindowType.Locked ? TRANSACTION_LOCKED : TRANSACTION_SUCCESS;
             windowSuccess.SetActive(true);
             windowPurchase.SetActive(false);
         }
 
         selectedItem = p_selectedItem;
+        Common.Utils.Factory.Get<TopBarRoot>().SetShopBack(true);
     }
 
     public void Back()

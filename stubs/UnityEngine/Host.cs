@@ -97,12 +97,17 @@ namespace UnityEngine
 
         private static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
-        /// <summary>Presses the active button (or toggle) whose GameObject is NAME, or whose path ends with NAME (A/B).</summary>
+        /// <summary>
+        /// Presses the active button (or toggle) whose GameObject is NAME, or whose path ends with NAME (A/B);
+        /// NAME#N is the N-th of them, as clones share a name.
+        /// </summary>
         public static bool Click(string name)
         {
+            int hash = name.LastIndexOf('#'), nth;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out nth) && nth > 0) { name = name.Substring(0, hash); } else { nth = 1; }
             Selectable target = Engine.AllObjects().Where(g => g.activeInHierarchy && !g.transform.root.gameObject.hidden)
                 .Select(g => (Selectable)g.GetComponent<Button>() ?? g.GetComponent<Toggle>()).Where(b => b != null && b.isActiveAndEnabled)
-                .FirstOrDefault(b => b.name == name || PathOf(b.transform) == name || PathOf(b.transform).EndsWith("/" + name));
+                .Where(b => b.name == name || PathOf(b.transform) == name || PathOf(b.transform).EndsWith("/" + name)).Skip(nth - 1).FirstOrDefault();
             if (target == null) { return false; }
             try
             {

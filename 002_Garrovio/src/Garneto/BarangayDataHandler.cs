@@ -1681,7 +1681,7 @@ namespace Garneto
 
                 myItem.equipmentType    = ((string)item[ITEM_EQUIPMENT_TYPE_KEY]).ToEnum<BBShopItemData.EquipmentType>();
 
-                hardCurrencyItemData.Add(myItem.ItemName , myItem);
+                hardCurrencyItemData.Add(myItem.ItemId , myItem);
 
                 ProductItem myProduct = new ProductItem();
 

@@ -106,7 +106,6 @@ namespace Garneto
 			foreach (Product product in Factory.Get<IAPManager>().GetProductsInfo())
 			{
 				yield return new WaitForSeconds (0.25f);
-				PopulateItems ();
 				ProductMetadata productMeta = new ProductMetadata();
 				ProductDefinition productDef = new ProductDefinition();
 				if (productMeta != null)
@@ -121,6 +120,7 @@ namespace Garneto
 					}
 				}
 			}
+			PopulateItems ();
 		}
 
 		public void PopulateItems(){

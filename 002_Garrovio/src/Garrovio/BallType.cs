@@ -6,5 +6,8 @@ namespace Garrovio
     public enum BallType
     {
         DEFAULT,
+        STREET,
+        GOLD,
+        PEARL,
     }
 }
