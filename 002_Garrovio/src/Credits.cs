@@ -64,12 +64,12 @@ public class Credits : MonoBehaviour
     }
  
     /// <summary>
-    /// Returns the distance between the position and the same point raised by z, which equals the
-    /// magnitude of z whatever the position is.
+    /// Returns the distance left from the position to the end of the roll, at world y = z (the roll
+    /// starts at y 0, where disableCredits puts it back).
     /// </summary>
     float getCurrentDistance(float z)
     {
-        return Vector2.Distance(new Vector2(transform.position.x, transform.position.y), new Vector2(transform.position.x , transform.position.y + z));
+        return Vector2.Distance(new Vector2(transform.position.x, transform.position.y), new Vector2(transform.position.x , z));
     }
  
     Vector3 getEndPos( float z)

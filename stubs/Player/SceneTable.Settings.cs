@@ -47,7 +47,9 @@ namespace Player
             Set(manager, "fade", fade);
             GameObject credits = Obj("CreditsPage", root.transform);
             credits.SetActive(false);
-            Set(credits.AddComponent<Credits>(), "creditsParent", Label("CreditsRoll", credits.transform, "Credits").gameObject);
+            Text roll = Label("CreditsRoll", credits.transform, "Credits");
+            roll.gameObject.AddComponent<ScrollRect>();
+            Set(credits.AddComponent<Credits>(), "creditsParent", roll.gameObject);
             Set(manager, "creditsPage", credits);
             Set(settings, "creditPage", credits);
         }

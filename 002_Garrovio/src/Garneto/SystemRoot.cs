@@ -63,6 +63,7 @@ namespace Garneto
             S88Signals.ON_EXIT_RESULT.AddListener(OnShowLevelMap);
             S88Signals.UNLOAD_LEVEL.AddListener(OnShowLevelMap);
             S88Signals.RETRY_GAME.AddListener(OnLoadLevel);
+            S88Signals.FACEBOOK_LOGIN_REQUESTED.AddListener(OnFacebookLoginRequested);
 
             this.LoadAdditivePromise<Garrovio.Kernel.Preloader>(EScene.Preloader);
             this.LoadAdditivePromise<SplashRoot>(EScene.Splash);
@@ -88,6 +89,7 @@ namespace Garneto
             S88Signals.ON_EXIT_RESULT.RemoveListener(OnShowLevelMap);
             S88Signals.UNLOAD_LEVEL.RemoveListener(OnShowLevelMap);
             S88Signals.RETRY_GAME.RemoveListener(OnLoadLevel);
+            S88Signals.FACEBOOK_LOGIN_REQUESTED.RemoveListener(OnFacebookLoginRequested);
             QuerySystem.RemoveResolver("SystemCamera");
             QuerySystem.RemoveResolver("CurrentScene");
             QuerySystem.RemoveResolver("PreviousScene");
@@ -230,6 +232,17 @@ namespace Garneto
         private void OnPopupShopIAP(ISignalParameters parameters)
         {
             this.LoadAdditivePromise<PopupIAPScript>(EScene.PopupIAP);
+        }
+
+        /// <summary>Settings' Facebook login, through the sign-in service: the answer is its logged-in state.</summary>
+        private void OnFacebookLoginRequested(ISignalParameters parameters)
+        {
+            bool loggedIn = Facebook.Unity.FB.IsLoggedIn;
+            Debug.LogFormat("[GARNETO] SystemRoot::OnFacebookLoginRequested Login:{0}\n", loggedIn ? "Successful" : "Failed");
+
+            Signal signal = loggedIn ? S88Signals.ON_FACEBOOK_LOGIN_SUCCESSFUL : S88Signals.ON_FACEBOOK_LOGIN_FAILED;
+            signal.ClearParameters();
+            signal.Dispatch();
         }
         #endregion
     }

@@ -479,7 +479,7 @@ namespace Garrovio.Data
             toggleAlarm = new BoolReactiveProperty(true);
             toggleSfx = new BoolReactiveProperty(true);
             toggleBgm = new BoolReactiveProperty(true);
-            toggleFacebook = new BoolReactiveProperty(true);
+            toggleFacebook = new BoolReactiveProperty(Facebook.Unity.FB.IsLoggedIn);
 
             ResetInGameSession();
 
