@@ -27,7 +27,18 @@ namespace Player
             Host.Scenes["EnvironmentCourt"] = () => EnvironmentScene("EnvironmentCourt");
             Host.Scenes["TransitionManager"] = TransitionManagerScene;
             Host.Scenes["Result"] = ResultScene;
+            RegisterDribbling();
+            RegisterBlocking();
+            RegisterDunking();
         }
+
+        // Each phase's part of the table (its controls scene, its pieces of the environment) lives in its own file.
+        static partial void RegisterDribbling();
+        static partial void RegisterBlocking();
+        static partial void RegisterDunking();
+        static partial void DribblingEnvironment(EnvironmentManager environment, Transform root);
+        static partial void BlockingEnvironment(EnvironmentManager environment, Transform root);
+        static partial void DunkingEnvironment(EnvironmentManager environment, Transform root);
 
         private static TLogic Controls<TControls, TLogic>(string name) where TControls : Component where TLogic : Component
         {
@@ -154,6 +165,9 @@ namespace Player
             Set(ball, "shotVFXs", Enum.GetValues(typeof(Garrovio.Environment.Ball.ShotVFXType)).Cast<Garrovio.Environment.Ball.ShotVFXType>()
                 .Select(type => new Garrovio.Environment.Ball.ShotVFX { Type = type, VFX = Add<ParticleSystem>(type.ToString(), ball.transform) }).ToArray());
             Set(environment, "ball", ball);
+            DribblingEnvironment(environment, root.transform);
+            BlockingEnvironment(environment, root.transform);
+            DunkingEnvironment(environment, root.transform);
             CameraDirector director = Add<CameraDirector>("Cameras", root.transform);
             Set(director, "camera", director.gameObject.AddComponent<Camera>());
             Set(environment, "cameraDirector", director);
