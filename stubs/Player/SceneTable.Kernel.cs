@@ -27,6 +27,8 @@ namespace Player
             Host.Scenes["EnvironmentCourt"] = () => EnvironmentScene("EnvironmentCourt");
             Host.Scenes["TransitionManager"] = TransitionManagerScene;
             Host.Scenes["Result"] = ResultScene;
+            Host.Scenes["QuitWindow"] = QuitWindowScene;
+            Host.Scenes["SecondWind"] = SecondWindScene;
             RegisterDribbling();
             RegisterBlocking();
             RegisterDunking();
@@ -66,13 +68,7 @@ namespace Player
             Picture("Icon", ballIcon.transform, "ball");
             Set(tries, "ballTemplate", Host.Asset(ballIcon));
             Set(ui, "actionTries", tries);
-            Performance performance = Add<Performance>("Performance", ui.transform);
-            Set(performance, "meters", Enumerable.Range(1, 3).Select(i => Picture("Meter" + i, performance.transform, "meter")).ToList());
-            Set(performance, "segments", new List<float> { 0f, 0f, 0f });
-            Set(performance, "stars", Enumerable.Range(1, 3).Select(i => (RectTransform)Picture("Star" + i, performance.transform, "star").transform).ToList());
-            Set(performance, "dividers", Enumerable.Range(1, 2).Select(i => (RectTransform)Obj("Divider" + i, performance.transform).transform).ToList());
-            Set(performance, "starSprites", Sprites("star", 2).ToList());
-            Set(ui, "performance", performance);
+            Set(ui, "performance", Meter(ui.transform));
             Set(ui, "uiPanels", new List<UIPanel>
             {
                 Panel<UIPanelShooting>(ui.transform, "Shooting", GamePhase.SHOOTING, ShootingMeter),
@@ -83,6 +79,62 @@ namespace Player
             GameObject blocker = Obj("Blocker", ui.transform);
             blocker.SetActive(false);
             Set(ui, "blocker", blocker);
+            PauseOverlay pause = Add<PauseOverlay>("PauseOverlay", ui.transform);
+            pause.gameObject.SetActive(false);
+            Set(ui, "pauseOverlay", pause);
+            ReplenishEnergyOverlay refill = Add<ReplenishEnergyOverlay>("ReplenishEnergy", ui.transform);
+            refill.gameObject.SetActive(false);
+            Set(ui, "replenishEnergy", refill);
+        }
+
+        /// <summary>The pause popup: Resume, and Quit with its confirmation, on the HUD's pause overlay.</summary>
+        private static void QuitWindowScene()
+        {
+            GameObject root = Obj("QuitWindow");
+            Label("Message", root.transform, "Paused");
+            Press("Resume", root.transform, () =>
+            {
+                Common.Utils.Factory.Get<PauseOverlay>().OnClickedResume();
+                S88Scene.GetScene<PopUpCollectionRoot>(EScene.PopUpCollection).Hide();
+            });
+            GameObject confirm = Obj("Confirm", root.transform);
+            Label("Message", confirm.transform, "Quit the level?");
+            Press("Yes", confirm.transform, () =>
+            {
+                S88Scene.GetScene<PopUpCollectionRoot>(EScene.PopUpCollection).Hide();
+                Common.Utils.Factory.Get<PauseOverlay>().OnConfirmQuit();
+            });
+            Press("No", confirm.transform, () => confirm.SetActive(false));
+            confirm.SetActive(false);
+            Press("Quit", root.transform, () =>
+            {
+                Common.Utils.Factory.Get<PauseOverlay>().OnClickedQuit();
+                confirm.SetActive(true);
+            });
+        }
+
+        /// <summary>Out of balls: the price in pearls, the meter, and Keep Playing, Watch Video or End Now.</summary>
+        private static void SecondWindScene()
+        {
+            GameObject root = Obj("SecondWind");
+            SecondWindOverlay overlay = root.AddComponent<SecondWindOverlay>();
+            Set(overlay, "textPearlDamage", Label("Price", root.transform));
+            Set(overlay, "performance", Meter(root.transform));
+            Press("KeepPlaying", root.transform, overlay.OnClickedKeepPlaying);
+            Set(overlay, "PlayAdsButton", Press("WatchVideo", root.transform, overlay.OnClickedKeepPlayingAndWatchVideo).gameObject);
+            Press("EndNow", root.transform, overlay.OnClickedEndNow);
+        }
+
+        /// <summary>The performance meter: three segments, their stars and dividers.</summary>
+        private static Performance Meter(Transform parent)
+        {
+            Performance performance = Add<Performance>("Performance", parent);
+            Set(performance, "meters", Enumerable.Range(1, 3).Select(i => Picture("Meter" + i, performance.transform, "meter")).ToList());
+            Set(performance, "segments", new List<float> { 0f, 0f, 0f });
+            Set(performance, "stars", Enumerable.Range(1, 3).Select(i => (RectTransform)Picture("Star" + i, performance.transform, "star").transform).ToList());
+            Set(performance, "dividers", Enumerable.Range(1, 2).Select(i => (RectTransform)Obj("Divider" + i, performance.transform).transform).ToList());
+            Set(performance, "starSprites", Sprites("star", 2).ToList());
+            return performance;
         }
 
         private static UIPanel Panel<T>(Transform parent, string name, GamePhase phase, Action<T> fill) where T : UIPanel

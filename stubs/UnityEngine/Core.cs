@@ -121,7 +121,7 @@ namespace UnityEngine
         public static int height { get { return 1080; } }
     }
 
-    public enum RuntimePlatform { LinuxPlayer = 13, Android = 11, IPhonePlayer = 8, WindowsEditor = 7 }
+    public enum RuntimePlatform { LinuxEditor = 16, LinuxPlayer = 13, Android = 11, IPhonePlayer = 8, WindowsEditor = 7 }
 
     public static class Application
     {
@@ -136,8 +136,9 @@ namespace UnityEngine
             }
         }
 
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isEditor { get { return false; } }
+        /// <summary>The host plays the game as the editor's play mode does (its back key is Escape).</summary>
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxEditor; } }
+        public static bool isEditor { get { return true; } }
 
         public static void OpenURL(string url) { Debug.Log("[Application.OpenURL] " + url); }
 
