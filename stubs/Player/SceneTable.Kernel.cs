@@ -260,6 +260,7 @@ namespace Player
             {
                 Node node = Add<Node>("Node" + i, waypoints.transform);
                 node.transform.position = new Vector3(0f, 0f, 2f + i);
+                Set(node, "type", i == 2 ? Node.Type.SHOOT_POINT : Node.Type.DRIBBLE_POINT);
                 return node;
             }).ToArray();
             object group = new OffensiveNodeGroup();
@@ -303,7 +304,7 @@ namespace Player
             ResultStar stars = Add<ResultStar>("Stars", progress.transform);
             Set(stars, "stars", Enumerable.Range(1, 3).Select(i => Picture("Star" + i, stars.transform, "star")).ToArray());
             Set(stars, "shine", Enumerable.Range(1, 3).Select(i => Picture("Shine" + i, stars.transform, "shine")).ToArray());
-            Set(stars, "SpriteStars", Sprites("star", 3));
+            Set(stars, "SpriteStars", Sprites("star", 4));
             Set(progress, "stars", stars);
             Set(progress, "textResult", new[] { Label("WinText", progress.transform), Label("LoseText", progress.transform) });
             Set(progress, "stats", new List<Stats>());
