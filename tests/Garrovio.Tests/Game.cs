@@ -4,21 +4,23 @@ using UnityEngine;
 
 namespace Garrovio.Tests
 {
-    /// <summary>A Player session on a fresh data folder, with the game server pointed at a closed port here.</summary>
+    /// <summary>A Player session on a fresh data folder, with the game server pointed at a closed port here (or at server).</summary>
     public sealed class Game
     {
         public readonly StringWriter Log = new StringWriter();
         public readonly string Data;
+        public readonly string Server;
         public Player.Session Session;
 
-        public Game(string data = null)
+        public Game(string data = null, string server = "http://127.0.0.1:9")
         {
             // the previous test's program ends in its own data folder
             Debug.Output = TextWriter.Null;
             Host.Quit();
             Data = data ?? Directory.CreateTempSubdirectory("garrovio").FullName;
             System.Environment.SetEnvironmentVariable("GARROVIO_DATA", Data);
-            System.Environment.SetEnvironmentVariable("GARROVIO_SERVER", "http://127.0.0.1:9");
+            Server = server;
+            System.Environment.SetEnvironmentVariable("GARROVIO_SERVER", server);
             Session = new Player.Session(Log);
         }
 
@@ -37,7 +39,7 @@ namespace Garrovio.Tests
         public Game Restart()
         {
             Session.Quit();
-            return new Game(Data);
+            return new Game(Data, Server);
         }
     }
 }

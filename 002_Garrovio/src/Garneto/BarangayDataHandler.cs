@@ -23,7 +23,7 @@ namespace Garneto
     {
         //Server dlay DNS Address
 		// The game server's address; the setting GARROVIO_SERVER points it elsewhere (the connection probe too).
-		public static readonly string API_URL = Environment.GetEnvironmentVariable("GARROVIO_SERVER") ?? "http://203.0.113.10";
+		public static string API_URL { get { return Environment.GetEnvironmentVariable("GARROVIO_SERVER") ?? "http://203.0.113.10"; } }
 
         //Shop Roots
 		public const string API_KEY_VALUE = "YOUR_API_KEY";
