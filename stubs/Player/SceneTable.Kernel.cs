@@ -221,7 +221,11 @@ namespace Player
             BlockingEnvironment(environment, root.transform);
             DunkingEnvironment(environment, root.transform);
             CameraDirector director = Add<CameraDirector>("Cameras", root.transform);
-            Set(director, "camera", director.gameObject.AddComponent<Camera>());
+            Set(director, "camera", Add<Camera>("Camera", director.transform));
+            foreach (string phase in new[] { "dribbling", "shooting", "dunking", "blocking" })
+            {
+                Set(director, phase + "CamAnim", Add<Animator>(phase + "Camera", director.transform));
+            }
             Set(environment, "cameraDirector", director);
         }
 
@@ -340,7 +344,7 @@ namespace Player
                 Transition<TransitionSadMasters>(canvas.transform), Transition<TransitionSadWax>(canvas.transform),
                 Transition<TransitionFade>(canvas.transform),
             };
-            foreach (TransitionAnimationType type in new[] { TransitionAnimationType.GAZE_PLAYER, TransitionAnimationType.FADE_IN_AND_OUT,
+            foreach (TransitionAnimationType type in new[] { TransitionAnimationType.GAZE_PLAYER,
                 TransitionAnimationType.ROTATE_HORIZONATL_PLAYER, TransitionAnimationType.ROTATE_HORIZONTAL_RING,
                 TransitionAnimationType.ROTATE_VERTICAL_PLAYER, TransitionAnimationType.ROTATE_VERTICAL_RING })
             {
@@ -351,6 +355,7 @@ namespace Player
             }
             Set(window, "animations", animations.ToArray());
             Set(window, "backgrounds", new[] { Add<TransitionBG>("Background", canvas.transform) });
+            canvas.SetActive(false);
         }
 
         private static T Transition<T>(Transform parent) where T : TransitionAnimation

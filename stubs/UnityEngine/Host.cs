@@ -155,6 +155,10 @@ namespace UnityEngine
                     case Toggle toggle: parts.Add("toggle " + (toggle.isOn ? "on" : "off")); break;
                     case Slider slider: parts.Add("slider " + F(slider.value)); break;
                     case AudioSource audio: if (audio.isPlaying && audio.clip != null) { parts.Add("playing " + audio.clip.name); } break;
+                    case Renderer renderer:
+                        parts.Add("at " + F(t.localPosition.x) + "," + F(t.localPosition.y) + "," + F(t.localPosition.z));
+                        if (!ReferenceEquals(renderer.sharedMaterial, null)) { parts.Add("texture offset " + F(renderer.sharedMaterial.mainTextureOffset.x) + "," + F(renderer.sharedMaterial.mainTextureOffset.y)); }
+                        break;
                 }
             }
             text.Append(new string(' ', depth * 2)).Append(t.name);

@@ -53,6 +53,11 @@ namespace UnityEngine
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
+            if (newParent != null && newParent.IsChildOf(this))
+            {
+                Debug.LogError("Cannot make a transform the child of its own child: " + name);
+                return;
+            }
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
             Vector3 worldScale = lossyScale;

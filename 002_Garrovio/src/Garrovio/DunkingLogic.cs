@@ -207,6 +207,10 @@ namespace Garrovio
 
 			// Without this the game will probably freeze (because of COUNTING_DOWN).
 			GameStateManager.Instance.OnUserInput( this.dunkInitialize );
+
+			// the air-time clip's start event, sent when the jump would start
+			yield return new WaitForSeconds( delay );
+			GameSignals.OnDunkAirTimeStarted.Dispatch();
 		}
 
 		#region Signal Callbacks
@@ -282,13 +286,6 @@ namespace Garrovio
 					currLevel.NextDifficulty();
 			}
 			Factory.Get<Data.SessionData>().DunkingSuccessfulDunk.Value += 1;
-
-			if( IsTrainingModule() )
-			{
-				Factory.Get<GameProgressManager>().HasReachedThreeStarGoal(()=> {
-					ShowCutScene();
-				});
-			}
 		}
 		
 		private void OnLose()

@@ -381,13 +381,11 @@ namespace Garrovio {
         }
         finally
         {
-          // The signal is sent even after an exception. It carries _className and _score, which
-          // are set only when the try block finishes, so after a caught exception it reports an
-          // empty name and 0.
+          // The signal is sent even after an exception, with the result the catch recomputed.
           Signal _signal = GameSignals.OnGestureRecognized;
           _signal.ClearParameters();
-          _signal.AddParameter("GestureShape", _className);
-          _signal.AddParameter("GestureAccuracy", _score);
+          _signal.AddParameter("GestureShape", _result.GestureClass);
+          _signal.AddParameter("GestureAccuracy", _result.Score);
           _signal.Dispatch();
         }
       }

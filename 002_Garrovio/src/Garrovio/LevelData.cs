@@ -596,39 +596,39 @@ namespace Garrovio
 
                         case SHOOTING_SWIPE_LENGTH_AREA_ALLOWANCE:
                             _instance.FoldoutShooting = true;
-                            _instance.ShootingSwipeLengthAreaAllowance = Int32.Parse(xmlReader[VALUE].ToString());
+                            _instance.ShootingSwipeLengthAreaAllowance = Single.Parse(xmlReader[VALUE].ToString());
                             break;
 
                         case SHOOTING_INITIAL_SWIPE_LENGTH:
-                            _instance.ShootingInitialSwipeLength = Int32.Parse(xmlReader[VALUE].ToString());
+                            _instance.ShootingInitialSwipeLength = Single.Parse(xmlReader[VALUE].ToString());
                             break;
 
                         case SHOOTING_METER_DURATION:
-                            _instance.ShootingMeterDuration = Int32.Parse(xmlReader[VALUE].ToString());
+                            _instance.ShootingMeterDuration = Single.Parse(xmlReader[VALUE].ToString());
                             break;
 
                         case SHOOTING_PATTERN_VARIATION:
-                            _instance.ShootingPatternVariation = Int32.Parse(xmlReader[VALUE].ToString());
+                            _instance.ShootingPatternVariation = Single.Parse(xmlReader[VALUE].ToString());
                             break;
 
                         case DRIBBLING_MOVEMENT_SPEED:
                             _instance.FoldoutDribbling = true;
-                            _instance.DribblingMovementSpeed = Int32.Parse(xmlReader[VALUE].ToString());
+                            _instance.DribblingMovementSpeed = Single.Parse(xmlReader[VALUE].ToString());
                             break;
 
                         case DRIBBLING_RESPONSIVENESS:
                             _instance.FoldoutDribbling = true;
-                            _instance.DribblingResponsiveness = Int32.Parse(xmlReader[VALUE].ToString());
+                            _instance.DribblingResponsiveness = Single.Parse(xmlReader[VALUE].ToString());
                             break;
 
                         case DRIBBLING_PROJECTILE_MINIMUM_SPEED:
                             _instance.FoldoutDribbling = true;
-                            _instance.DribblingProjectileMinimumSpeed = Int32.Parse(xmlReader[VALUE].ToString());
+                            _instance.DribblingProjectileMinimumSpeed = Single.Parse(xmlReader[VALUE].ToString());
                             break;
 
                         case DRIBBLING_PROJECTIME_MAXIMUM_SPEED:
                             _instance.FoldoutDribbling = true;
-                            _instance.DribblingProjectileMaximunSpeed = Int32.Parse(xmlReader[VALUE].ToString());
+                            _instance.DribblingProjectileMaximunSpeed = Single.Parse(xmlReader[VALUE].ToString());
                             break;
 
                         case DRIBBLING_ATTACK_SEQUENCE_DIFFICULTY:
@@ -650,7 +650,7 @@ namespace Garrovio
 
                         case DUNKING_LIKENESS_ALLOWANCE:
                             _instance.FoldoutDunking = true;
-                            _instance.DunkingLikenessAllowance = Int32.Parse(xmlReader[VALUE].ToString());
+                            _instance.DunkingLikenessAllowance = Single.Parse(xmlReader[VALUE].ToString());
                             break;
 
                         case DUNKING_SEQUENCE_DIFFICULTY:

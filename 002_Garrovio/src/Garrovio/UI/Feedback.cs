@@ -31,8 +31,11 @@ namespace Garrovio.UI {
 		[SerializeField]
 		private Color red = new Color(249f / 255f, 53f / 255f, 6f / 255f);
 
+		private IEnumerator routine;
+
 		private void Awake() {
 			Assertion.AssertNotNull(image);
+			routine = Show();
 		}
 
 		private void OnEnable() {
@@ -45,7 +48,7 @@ namespace Garrovio.UI {
 		}
 
 		void StopRoutines() {
-			Factory.Get<CoroutineHelper>().StopProcess(Show());
+			Factory.Get<CoroutineHelper>().StopProcess(routine);
 		}
 
 		void OnDunkingGestureFeedback(ISignalParameters parameters) {
@@ -56,7 +59,7 @@ namespace Garrovio.UI {
 				to = green;
 			}
 			StopRoutines();
-			Factory.Get<CoroutineHelper>().StartProcess(Show());
+			Factory.Get<CoroutineHelper>().StartProcess(routine = Show());
 		}
 
 		IEnumerator Show() {
