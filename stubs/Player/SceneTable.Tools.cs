@@ -1,7 +1,7 @@
 // The Player's scene table, part: the tool and test scenes that no flow loads, opened with `load SCENE`. The
 // level writer's scene stands in for the missing editor scripts (its buttons call the writer and the reader);
 // a GUI-only test (FormatterTest) gets scene buttons that call the methods its IMGUI buttons call, since
-// GUI.Button is never pressed here.
+// GUI.Button is never pressed here; the gesture tools get buttons that make the calls their editor would.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +24,8 @@ namespace Player
         {
             Host.Scenes["LevelWriter"] = LevelWriterScene;
             Host.Scenes["DataEditor"] = DataEditorScene;
+            Host.Scenes["GestureRecorder"] = GestureRecorderScene;
+            Host.Scenes["GestureDrawer"] = GestureDrawerScene;
             Host.Scenes["FormatterTest"] = FormatterTestScene;
             Host.Scenes["PreloadTest"] = () => Obj("PreloadTest").AddComponent<PreloadTest>();
             Host.Scenes["Left"] = () => Label("Left", null, "Left scene");
@@ -132,6 +134,56 @@ namespace Player
             Set(recorder, "loadBakedGestures", true);
             Set(recorder, "gestureCamera", Add<Camera>("GestureCamera", recorder.transform));
             recorder.recordedGestures.AddRange(DataEditorGestures.Select(g => Shape(g.Key, g.Value)));
+        }
+
+        /// <summary>
+        /// The gesture recorder in record mode: on, knowing the baked shapes, keeping a stroke and its markers after the
+        /// release that recognises it (drawMarkers), and the name to save it under. Record and ReRecord stand in for the
+        /// editor's calls: the stroke as drawn, or as its markers lie, to Gestures/Recorded.xml in the data folder.
+        /// </summary>
+        private static void GestureRecorderScene()
+        {
+            GestureRecorder recorder = Add<GestureRecorder>("GestureRecorder");
+            Set(recorder, "gestureFlag", GestureFlag.ON);
+            Set(recorder, "loadBakedGestures", true);
+            Set(recorder, "drawMarkers", true);
+            Set(recorder, "newGestureName", "Recorded");
+            Set(recorder, "gestureCamera", Add<Camera>("GestureCamera", recorder.transform));
+            GameObject marker = Obj("Marker", recorder.transform);
+            marker.AddComponent<MeshRenderer>();
+            marker.SetActive(false);
+            Set(recorder, "markerTemplate", marker);
+            Press("Record", recorder.transform, recorder.RecordGesture);
+            Press("ReRecord", recorder.transform, recorder.ReRecordGesture);
+        }
+
+        /// <summary>
+        /// The gesture drawer: a wave-shaped curve with its exporter, the ball whose ten clones lie along it, and a
+        /// recorder. Draw stands in for the editor's call: it exports the curve to BezierShapes/Wave.json and records the
+        /// balls as the gesture Gestures/Wave.xml in the data folder.
+        /// </summary>
+        private static void GestureDrawerScene()
+        {
+            GestureDrawer drawer = Add<GestureDrawer>("GestureDrawer");
+            BezierCurve curve = Add<BezierCurve>("Wave", drawer.transform);
+            foreach (float x in new[] { -1.5f, 0f, 1.5f })
+            {
+                BezierPoint point = Add<BezierPoint>("Point" + (x < 0f ? "Left" : x > 0f ? "Right" : "Middle"), curve.transform);
+                point.transform.localPosition = new Vector3(x, 0f, 0f);
+                point.curve = curve;
+                point.handle2 = new Vector3(0.5f, x == 0f ? -1f : 1f, 0f);
+            }
+            Set(curve.gameObject.AddComponent<BezierExporter>(), "curve", curve);
+            Set(drawer, "drawer", curve);
+            GameObject ball = Obj("Ball", drawer.transform);
+            ball.AddComponent<MeshRenderer>();
+            Set(drawer, "ball", ball);
+            Set(drawer, "gestureName", "Wave");
+            GestureRecorder recorder = Add<GestureRecorder>("GestureRecorder", drawer.transform);
+            Set(recorder, "loadBakedGestures", true);
+            Set(recorder, "gestureCamera", Add<Camera>("GestureCamera", recorder.transform));
+            Set(drawer, "recorder", recorder);
+            Press("Draw", drawer.transform, drawer.Draw);
         }
 
         /// <summary>The binary save test: its data, and Save and Load standing in for its two GUI buttons.</summary>

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Common.Utils;
 using Garrovio.Data;
+using PDollarGestureRecognizer;
 using UnityEngine;
 using Xunit;
 
@@ -63,6 +65,39 @@ namespace Garrovio.Tests
             game.Run(Draw("and"), "wait 1");
             Assert.Contains("Message [text \"Unlocked all levels\"]", game.Screen);
             Assert.Equal(Status.Unlocked, Factory.Get<PlayerData>().GetProgressionData("level002").starsAcquired);
+        }
+
+        [Fact]
+        public void GestureRecorderRecognisesADrawnStrokeAndSavesItAsANewGesture()
+        {
+            const string v = "draw 660 840 674 812 810 540 960 240 1110 540 1260 840";
+            Game game = new Game().Run("wait 1", "load GestureRecorder", "wait 1", v, "wait 1");
+            Assert.Contains("GestureRecorder::RecognizeGesture GestureName:VShape", game.Log.ToString());
+            Assert.Contains("Marker 13 [at ", game.Screen);
+
+            game.Run("click Record");
+            Gesture saved = GestureIO.ReadGestureFromXML(File.ReadAllText(Path.Combine(game.Data, "Gestures", "Recorded.xml")));
+            Assert.Equal("Recorded", saved.Name);
+            game.Run(v, "wait 1");
+            Assert.Contains("GestureRecorder::RecognizeGesture GestureName:Recorded", game.Log.ToString());
+        }
+
+        [Fact]
+        public void GestureDrawerExportsItsCurveAndRecordsTheBallsAsAGesture()
+        {
+            Game game = new Game().Run("wait 1", "load GestureDrawer", "wait 1");
+            Assert.Equal(10, game.Screen.Split('\n').Count(l => l.Contains("Ball(Clone) [at ")));
+            game.Run("click Draw");
+
+            Dictionary<string, object> shape = (Dictionary<string, object>)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(game.Data, "BezierShapes", "Wave.json")));
+            Assert.Equal("Wave", shape["Name"]);
+            List<Dictionary<string, object>> points = ((List<object>)shape["Points"]).Cast<Dictionary<string, object>>().ToList();
+            Assert.Equal(new[] { "PointLeft", "PointMiddle", "PointRight" }, points.Select(p => (string)p["Name"]));
+            Assert.Equal("0.5,-1,0", points[1]["Handle2"]);
+            string xml = File.ReadAllText(Path.Combine(game.Data, "Gestures", "Wave.xml"));
+            Assert.Equal("Wave", GestureIO.ReadGestureFromXML(xml).Name);
+            Assert.Equal(10, xml.Split("<Point ").Length - 1);
+            Assert.Contains(Object.FindObjectOfType<GestureDrawer>().GetComponentInChildren<GestureRecorder>().RecordedGestures, g => g.Name == "Wave");
         }
 
         [Fact]

@@ -2,7 +2,8 @@
  * Records touch or mouse strokes as point lists, matches them against stored shapes with the
  * PDollar point-cloud recognizer, and saves new shapes as XML. Update works only while gestureFlag
  * is ON. A press clears the previous stroke, each move of at least 10 pixels adds a point with Y
- * negated, and release recognizes the stroke if it has more than 10 points before clearing it.
+ * negated, and release recognizes the stroke if it has more than 10 points before clearing it
+ * (with drawMarkers on, the stroke and its markers stay until the next press, to be saved).
  * Shapes load from XML text assets under Resources into recordedGestures, which recording also
  * updates and a GestureShapes query exposes as names. Game signals turn recording on and off,
  * choose the shape to check and show the explosion.
@@ -183,8 +184,8 @@ namespace Garrovio {
           gestureTrail.position = gestureCamera.ScreenToWorldPoint(new Vector3(virtualKeyPosition.x, virtualKeyPosition.y, 1f));
         }
       }
-      // A release with more than 10 points triggers recognition. Every release then ends in Clear,
-      // which drops the stroke and newGestureName.
+      // A release with more than 10 points triggers recognition. Unless markers are drawn, every
+      // release then ends in Clear, which drops the stroke and newGestureName.
       if (Input.GetMouseButtonUp(0))
       {
         if (points.Count > POINTS_THRESHOLD)
@@ -196,7 +197,7 @@ namespace Garrovio {
           }
         }
       }
-      if(Input.GetMouseButtonUp(0))
+      if(Input.GetMouseButtonUp(0) && drawMarkers == false)
       {
         Clear();
       }
