@@ -69,6 +69,7 @@ namespace Player
             Set(tries, "ballTemplate", Host.Asset(ballIcon));
             Set(ui, "actionTries", tries);
             Set(ui, "performance", Meter(ui.transform));
+            Set(ui, "actionIndicator", ActionIndicator(ui.transform));
             Set(ui, "uiPanels", new List<UIPanel>
             {
                 Panel<UIPanelShooting>(ui.transform, "Shooting", GamePhase.SHOOTING, ShootingMeter),
@@ -222,6 +223,7 @@ namespace Player
             DunkingEnvironment(environment, root.transform);
             CameraDirector director = Add<CameraDirector>("Cameras", root.transform);
             Set(director, "camera", Add<Camera>("Camera", director.transform));
+            Set(director, "shotCameras", new[] { Obj("ShotCamera", director.transform).transform });
             foreach (string phase in new[] { "dribbling", "shooting", "dunking", "blocking" })
             {
                 Set(director, phase + "CamAnim", Add<Animator>(phase + "Camera", director.transform));

@@ -161,6 +161,9 @@ namespace UnityEngine
                         break;
                 }
             }
+            // a UI object turned in the screen's plane (degrees, counter-clockwise): an arrow's way
+            float turn = (Mathf.Round(t.localEulerAngles.z) + 180f) % 360f - 180f;
+            if (turn != 0f && t.GetComponentInParent<Canvas>() != null) { parts.Add("turned " + F(turn)); }
             text.Append(new string(' ', depth * 2)).Append(t.name);
             if (parts.Count > 0) { text.Append(" [").Append(string.Join(", ", parts)).Append(']'); }
             text.AppendLine();

@@ -108,7 +108,7 @@ namespace Garrovio {
     }
 
     public BlockingLevelData RandomPattern(Difficulty difficulty) {
-      List<BlockingLevelData> patterns = Pool.FindAll(p => p.Loaded);
+      List<BlockingLevelData> patterns = Pool.FindAll(p => p.Loaded && p.Difficulty.Equals(difficulty));
       return patterns.Random();
     }
 

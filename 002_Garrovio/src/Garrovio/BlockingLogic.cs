@@ -55,6 +55,7 @@ namespace Garrovio
         private GameCommand enemyCommand;
         private BlockingGestureInput playerInput;
         private BlockingActionData currentAction;
+        private IEnumerator startLogic;
 
         protected void OnEnable()
         {
@@ -160,6 +161,7 @@ namespace Garrovio
 
                         enemyCommand.Type = currentAction.Type;
                         playerInput.Command.Type = GameCommandType.Invalid;
+                        playerInput.Gesture = default(TKSwipeDirection);
 
                         UpdateIndicators(enemyCommand.Type, currentAction.ActionGestureType);
 
@@ -683,12 +685,13 @@ namespace Garrovio
 
         public override void EnableLogic()
         {
-            Factory.Get<CoroutineHelper>().StartProcess(StartLogic(2.0f));
+            startLogic = StartLogic(2.0f);
+            Factory.Get<CoroutineHelper>().StartProcess(startLogic);
         }
 
         public override void DisableLogic()
         {
-            Factory.Get<CoroutineHelper>().StopProcess(StartLogic(2.0f));
+            Factory.Get<CoroutineHelper>().StopProcess(startLogic);
         }
 
         private IEnumerator StartLogic(float delay = 2.0f)

@@ -45,6 +45,9 @@ namespace Garrovio.Environment
         public virtual void Shoot()
         {
             animator.SetTrigger(ANIM_SHOOT_TRIGGER);
+            // the shot clip's events, sent when the clip would send them: its start now, the ball's release 0.7 s in (as in the player's shot)
+            GameSignals.OnEnemyShootStarted.Dispatch();
+            Factory.Get<CoroutineHelper>().StartProcess(0.7f, () => { GameSignals.OnAnimationBallRelease.Dispatch(); GameSignals.OnShotBallRelease.Dispatch(); }, gameObject);
         }
 
 		public void Blocked()
