@@ -8,10 +8,16 @@ namespace Garrovio.Tests
 {
     public class LevelTests
     {
-        /// <summary>Boots, opens the map with the given levels playable, and plays one through its cut scene.</summary>
-        public static Game Play(string level, params string[] unlocked)
+        public static readonly string[] Tutorials = { "DribblingTutorial", "ShootingTutorial", "BlockingTutorial", "DunkingTutorial", "OneVOneTutorial" };
+
+        /// <summary>Boots, opens the map with the given levels playable, and plays one through its cut scene (its tutorial
+        /// marked done unless tutorials).</summary>
+        public static Game Play(string level, params string[] unlocked) { return Play(level, false, unlocked); }
+
+        public static Game Play(string level, bool tutorials, params string[] unlocked)
         {
             Game game = new Game().Boot();
+            if (!tutorials) { foreach (string key in Tutorials) { Garrovio.Tutorial.TutorialBase.UpdateTutorialStatus(key, 1); } }
             foreach (string name in unlocked) { Factory.Get<PlayerData>().CreateNextLevel(name, Status.Unlocked); }
             game.Run("click Play", "wait 3", "click " + level + "/Select", "wait 1", "click InfoBoard/Play", "wait 3");
             while (game.Screen.Contains("Scene VisualNovel")) { game.Run("click Next", "wait 1"); }

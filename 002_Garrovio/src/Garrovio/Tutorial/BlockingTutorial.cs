@@ -121,6 +121,16 @@ namespace Garrovio.Tutorial
 				this.textMessage.gameObject.SetActive(false);
 			  }
 			  break;
+			case TKSwipeDirection.Left:
+			  if (currentState.Equals("SwipeR"))
+			  {
+				GameSignals.OnTogglePause.ClearParameters();
+				GameSignals.OnTogglePause.AddParameter("IsPaused", false);
+				GameSignals.OnTogglePause.Dispatch();
+				this.hand.gameObject.SetActive(false);
+				this.textMessage.gameObject.SetActive(false);
+			  }
+			  break;
 			case TKSwipeDirection.Up:
 			  if (currentState.Equals("SwipeU"))
 			  {
