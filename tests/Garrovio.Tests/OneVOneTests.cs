@@ -10,7 +10,7 @@ namespace Garrovio.Tests
     {
         /// <summary>Level005 (1v1): dribbling, the shoot button at a shoot node to shooting (or dunking after the last
         /// wave), blocking, dribbling again, each through a transition, until the level ends with its results.</summary>
-        [Fact(Skip = "level005 loads the BlockingControls scene, whose part of the scene table (SceneTable.Blocking.cs) is not written yet")]
+        [Fact]
         public void AOneVersusOneLevelCyclesItsPhasesThroughTransitionsToTheEnd()
         {
             Game game = LevelTests.Play("level005", "level005");

@@ -82,7 +82,7 @@ namespace Garrovio.Tests
 
         /// <summary>Blocking (level003): the hand shows each swipe, paused until it; 1v1 (level005): an arrow on the
         /// Shoot button at the first shoot node, paused until it is pressed, then the dunk hint for 5 s.</summary>
-        [Fact(Skip = "levels 003 and 005 load the BlockingControls scene, whose part of the scene table (SceneTable.Blocking.cs) is not written yet")]
+        [Fact]
         public void TheBlockingAndOneVersusOneTutorialsRunOnceOnTheirLevels()
         {
             Game game = LevelTests.Play("level003", true, "level003");
