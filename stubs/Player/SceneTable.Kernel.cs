@@ -160,21 +160,29 @@ namespace Player
             Set(panel, "slider", slider);
         }
 
+        /// <summary>A two-point curve with its exporter, which loads the gesture shapes into it.</summary>
+        private static BezierExporter ShapeExporter(Transform parent)
+        {
+            Bezier shape = Add<Bezier>("Shape", parent);
+            foreach (float x in new[] { -1f, 1f })
+            {
+                BezierPoint point = Add<BezierPoint>("Point", shape.transform);
+                point.transform.localPosition = new Vector3(x, 0f, 0f);
+                point.curve = shape.GetComponent<BezierCurve>();
+            }
+            BezierExporter exporter = shape.gameObject.AddComponent<BezierExporter>();
+            Set(exporter, "curve", shape.GetComponent<BezierCurve>());
+            return exporter;
+        }
+
         /// <summary>The dunk's gesture trail: the shape's curve, drawn by the follower, with its camera.</summary>
         private static void TrailDrawerScene()
         {
             GameObject root = Obj("TrailDrawer");
             TrailDrawer drawer = root.AddComponent<TrailDrawer>();
             Set(drawer, "camera", Add<Camera>("TrailCamera", root.transform));
-            Bezier shape = Add<Bezier>("Shape", root.transform);
-            foreach (float x in new[] { -1f, 1f })
-            {
-                BezierPoint point = Add<BezierPoint>("Point", shape.transform);
-                point.transform.localPosition = new Vector3(x, 0f, 0f);
-                point.curve = shape.BezierCurve ?? shape.GetComponent<BezierCurve>();
-            }
-            BezierExporter exporter = shape.gameObject.AddComponent<BezierExporter>();
-            Set(exporter, "curve", shape.GetComponent<BezierCurve>());
+            BezierExporter exporter = ShapeExporter(root.transform);
+            Bezier shape = exporter.GetComponent<Bezier>();
             Set(drawer, "exporter", exporter);
             BezierFollow follow = Add<BezierFollow>("Follow", root.transform);
             Set(follow, "bezier", shape);

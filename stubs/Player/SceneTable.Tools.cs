@@ -264,16 +264,8 @@ namespace Player
             DeathNodeTests death = Add<DeathNodeTests>("DeathNode", root.transform);
             Set(death, "fill", Picture("Fill", death.transform, "deathNode"));
 
-            ScrollRect scroll = Add<ScrollRect>("Map", root.transform);
-            ((RectTransform)scroll.transform).sizeDelta = new Vector2(1920f, 1080f);
-            LevelMap map = Add<LevelMap>("Pages", scroll.transform);
-            scroll.content = (RectTransform)map.transform;
-            scroll.content.sizeDelta = new Vector2(6 * 1920f, 1080f);
-            RectTransform[] pages = Enumerable.Range(1, 6).Select(i => (RectTransform)Obj("Page" + i, map.transform).transform).ToArray();
-            foreach (RectTransform page in pages) { page.sizeDelta = new Vector2(1920f, 1080f); }
-            Set(map, "maps", pages);
-            HorizontalScrollSnap snap = scroll.gameObject.AddComponent<HorizontalScrollSnap>();
-            Set(snap, "item", pages[0]);
+            HorizontalScrollSnap snap = MapPages(root.transform);
+            LevelMap map = snap.GetComponent<ScrollRect>().content.GetComponent<LevelMap>();
             foreach (int[] groups in new[] { new[] { 0, 1 }, new[] { 2 }, new[] { 3, 4, 5 } })
             {
                 LevelMapCulling culling = Add<LevelMapCulling>("Sections" + string.Join("", groups.Select(g => g + 1)), root.transform);

@@ -77,15 +77,8 @@ namespace Player
             DunkingTutorial tutorial = root.AddComponent<DunkingTutorial>();
             Image hand = Hidden(Picture("Hand", root.transform, "hand"));
             Set(tutorial, "hand", hand.rectTransform);
-            Bezier shape = Add<Bezier>("Shape", root.transform);
-            foreach (float x in new[] { -1f, 1f })
-            {
-                BezierPoint point = Add<BezierPoint>("Point", shape.transform);
-                point.transform.localPosition = new Vector3(x, 0f, 0f);
-                point.curve = shape.BezierCurve ?? shape.GetComponent<BezierCurve>();
-            }
-            BezierExporter exporter = shape.gameObject.AddComponent<BezierExporter>();
-            Set(exporter, "curve", shape.GetComponent<BezierCurve>());
+            BezierExporter exporter = ShapeExporter(root.transform);
+            Bezier shape = exporter.GetComponent<Bezier>();
             Set(tutorial, "bezier", exporter);
             BezierFollowNonTrail follow = hand.gameObject.AddComponent<BezierFollowNonTrail>();
             Set(follow, "bezier", shape);
