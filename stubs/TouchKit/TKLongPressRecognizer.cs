@@ -10,9 +10,8 @@ public class TKLongPressRecognizer : TKGestureRecognizer
     private const float MaxMovement = 20f;
     private const float MinDuration = 0.5f;
 
-    private bool tracking, recognized;
-    private Vector2 downAt, location;
-    private float downTime;
+    private bool recognized;
+    private Vector2 location;
 
     /// <summary>Raised once the finger has been held still for long enough.</summary>
     public event Action<TKLongPressRecognizer> gestureRecognizedEvent;
@@ -23,48 +22,38 @@ public class TKLongPressRecognizer : TKGestureRecognizer
     /// <summary>Where the finger of the current or last long press is (or was lifted).</summary>
     public Vector2 touchLocation() { return location; }
 
-    internal override void Reset() { tracking = recognized = false; }
-
-    internal override void Process(Touch[] touches, float now)
+    internal override void Reset()
     {
-        if (touches.Length != 1)
+        base.Reset();
+        recognized = false;
+    }
+
+    protected override void Down(Touch touch)
+    {
+        recognized = false;
+        location = touch.position;
+    }
+
+    protected override void Held(Touch touch, float now)
+    {
+        if (recognized) { location = touch.position; return; }
+        if ((touch.position - downAt).magnitude > MaxMovement) { tracking = false; return; }
+        if (now - downTime >= MinDuration)
         {
-            if (touches.Length > 1) { Reset(); }
-            return;
+            recognized = true;
+            location = touch.position;
+            gestureRecognizedEvent?.Invoke(this);
         }
-        Touch touch = touches[0];
-        switch (touch.phase)
+    }
+
+    protected override void Lifted(Touch touch, float now)
+    {
+        bool complete = tracking && recognized;
+        Reset();
+        if (complete)
         {
-            case TouchPhase.Began:
-                tracking = true;
-                recognized = false;
-                downAt = location = touch.position;
-                downTime = now;
-                break;
-            case TouchPhase.Moved:
-            case TouchPhase.Stationary:
-                if (!tracking) { break; }
-                if (recognized) { location = touch.position; break; }
-                if ((touch.position - downAt).magnitude > MaxMovement) { tracking = false; break; }
-                if (now - downTime >= MinDuration)
-                {
-                    recognized = true;
-                    location = touch.position;
-                    gestureRecognizedEvent?.Invoke(this);
-                }
-                break;
-            case TouchPhase.Ended:
-                bool complete = tracking && recognized;
-                Reset();
-                if (complete)
-                {
-                    location = touch.position;
-                    gestureCompleteEvent?.Invoke(this);
-                }
-                break;
-            default:
-                Reset();
-                break;
+            location = touch.position;
+            gestureCompleteEvent?.Invoke(this);
         }
     }
 }

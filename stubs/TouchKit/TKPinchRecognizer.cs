@@ -8,7 +8,7 @@ public class TKPinchRecognizer : TKGestureRecognizer
 {
     private const float MinSpreadChange = 20f;
 
-    private bool tracking, recognized;
+    private bool recognized;
     private float startSpread;
     private Vector2 location;
 
@@ -18,7 +18,11 @@ public class TKPinchRecognizer : TKGestureRecognizer
     /// <summary>The midpoint between the two fingers of the current or last pinch.</summary>
     public Vector2 touchLocation() { return location; }
 
-    internal override void Reset() { tracking = recognized = false; }
+    internal override void Reset()
+    {
+        base.Reset();
+        recognized = false;
+    }
 
     internal override void Process(Touch[] touches, float now)
     {

@@ -9,10 +9,6 @@ public class TKSwipeRecognizer : TKGestureRecognizer
     private const float MinDistance = 50f;
     private const float MaxDuration = 0.5f;
 
-    private bool tracking;
-    private Vector2 downAt;
-    private float downTime;
-
     /// <summary>Raised when a swipe ends; startPoint, endPoint and completedSwipeDirection describe it.</summary>
     public event Action<TKSwipeRecognizer> gestureRecognizedEvent;
 
@@ -24,43 +20,22 @@ public class TKSwipeRecognizer : TKGestureRecognizer
 
     public TKSwipeDirection completedSwipeDirection { get; private set; }
 
-    internal override void Reset() { tracking = false; }
-
-    internal override void Process(Touch[] touches, float now)
+    protected override void Held(Touch touch, float now)
     {
-        if (touches.Length != 1)
-        {
-            // A second finger turns the gesture into something else.
-            if (touches.Length > 1) { tracking = false; }
-            return;
-        }
-        Touch touch = touches[0];
-        switch (touch.phase)
-        {
-            case TouchPhase.Began:
-                tracking = true;
-                downAt = touch.position;
-                downTime = now;
-                break;
-            case TouchPhase.Moved:
-            case TouchPhase.Stationary:
-                if (tracking && now - downTime > MaxDuration) { tracking = false; }
-                break;
-            case TouchPhase.Ended:
-                if (!tracking) { break; }
-                tracking = false;
-                Vector2 move = touch.position - downAt;
-                if (move.magnitude < MinDistance || now - downTime > MaxDuration) { break; }
-                startPoint = downAt;
-                endPoint = touch.position;
-                completedSwipeDirection = Mathf.Abs(move.x) > Mathf.Abs(move.y)
-                    ? (move.x > 0f ? TKSwipeDirection.Right : TKSwipeDirection.Left)
-                    : (move.y > 0f ? TKSwipeDirection.Up : TKSwipeDirection.Down);
-                gestureRecognizedEvent?.Invoke(this);
-                break;
-            default:
-                tracking = false;
-                break;
-        }
+        if (now - downTime > MaxDuration) { tracking = false; }
+    }
+
+    protected override void Lifted(Touch touch, float now)
+    {
+        if (!tracking) { return; }
+        tracking = false;
+        Vector2 move = touch.position - downAt;
+        if (move.magnitude < MinDistance || now - downTime > MaxDuration) { return; }
+        startPoint = downAt;
+        endPoint = touch.position;
+        completedSwipeDirection = Mathf.Abs(move.x) > Mathf.Abs(move.y)
+            ? (move.x > 0f ? TKSwipeDirection.Right : TKSwipeDirection.Left)
+            : (move.y > 0f ? TKSwipeDirection.Up : TKSwipeDirection.Down);
+        gestureRecognizedEvent?.Invoke(this);
     }
 }
