@@ -64,8 +64,9 @@ namespace Player
             Set(ui, "actionTimerSlider", Add<Slider>("ActionTimer", ui.transform));
             ActionTries tries = Add<ActionTries>("Balls", ui.transform);
             GameObject ballIcon = Obj("Ball");
-            ballIcon.AddComponent<Garrovio.UI.Ball>();
-            Picture("Icon", ballIcon.transform, "ball");
+            Garrovio.UI.Ball icon = ballIcon.AddComponent<Garrovio.UI.Ball>();
+            Set(icon, "background", Picture("Slot", ballIcon.transform, "ballSlot"));
+            Set(icon, "ball", Picture("Icon", ballIcon.transform, "ball"));
             Set(tries, "ballTemplate", Host.Asset(ballIcon));
             Set(ui, "actionTries", tries);
             Set(ui, "performance", Meter(ui.transform));
@@ -309,19 +310,36 @@ namespace Player
         /// <summary>The results: stars, the message, rewards, and Back, Next, Retry and Share.</summary>
         private static void ResultScene()
         {
-            Root("Result", out GameObject root);
+            Canvas canvas = Root("Result", out GameObject root);
             Result result = root.AddComponent<Result>();
+            Set(result, "canvas", canvas);
             Set(result, "fadeCanvas", Add<Canvas>("Fade", root.transform));
             Set(result, "ResultBG", Picture("Background", root.transform, "resultBackground"));
             Set(result, "bgCollection", Sprites("result", 2));
             ResultProgress progress = Add<ResultProgress>("Progress", root.transform);
             ResultStar stars = Add<ResultStar>("Stars", progress.transform);
             Set(stars, "stars", Enumerable.Range(1, 3).Select(i => Picture("Star" + i, stars.transform, "star")).ToArray());
-            Set(stars, "shine", Enumerable.Range(1, 3).Select(i => Picture("Shine" + i, stars.transform, "shine")).ToArray());
+            Image[] shines = Enumerable.Range(1, 3).Select(i => Picture("Shine" + i, stars.transform, "shine")).ToArray();
+            foreach (Image shine in shines) { shine.enabled = false; }
+            Set(stars, "shine", shines);
             Set(stars, "SpriteStars", Sprites("star", 4));
             Set(progress, "stars", stars);
-            Set(progress, "textResult", new[] { Label("WinText", progress.transform), Label("LoseText", progress.transform) });
-            Set(progress, "stats", new List<Stats>());
+            // the win and lose windows start hidden; each holds its message, the win one the stats it raises
+            GameObject win = Label("Win", root.transform, "You win!").gameObject;
+            GameObject lose = Label("Lose", root.transform, "You lose").gameObject;
+            win.SetActive(false);
+            lose.SetActive(false);
+            Set(progress, "winContent", win);
+            Set(progress, "loseContent", lose);
+            Set(progress, "textResult", new[] { Label("WinText", win.transform), Label("LoseText", lose.transform) });
+            Set(progress, "stats", new[] { "Dribbling", "Shooting", "Blocking", "Dunking" }.Select(name =>
+            {
+                Stats stat = Add<Stats>(name, win.transform);
+                Set(stat, "textName", Label("Name", stat.transform));
+                Set(stat, "textValue", Label("Value", stat.transform));
+                Set(stat, "statsName", new UniRx.StringReactiveProperty(name));
+                return stat;
+            }).ToList());
             Set(result, "resultProgress", progress);
             GameObject coins = Obj("CoinRewards", root.transform);
             Set(result, "CoinRewards", coins);
@@ -329,8 +347,8 @@ namespace Player
             GameObject pearls = Obj("PearlRewards", root.transform);
             Set(result, "PearlRewards", pearls);
             Set(result, "PearlRewardValue", Label("Value", pearls.transform));
-            Set(result, "WinWindow", Label("Win", root.transform, "You win!").gameObject);
-            Set(result, "LoseWindow", Label("Lose", root.transform, "You lose").gameObject);
+            Set(result, "WinWindow", win);
+            Set(result, "LoseWindow", lose);
             SceneButton("Back", root.transform, EButtonType.Back);
             SceneButton("Next", root.transform, EButtonType.Next);
             SceneButton("Retry", root.transform, EButtonType.Refresh);

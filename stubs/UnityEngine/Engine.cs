@@ -414,7 +414,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Fills each serialized component or GameObject reference that the scene table left empty with the
-        /// component of that type already in the scene, else with a blank placeholder object carrying it.
+        /// scene's only component of that type, else with a blank placeholder object carrying it.
         /// </summary>
         internal static void FillReferences(SceneData scene)
         {
@@ -437,8 +437,9 @@ namespace UnityEngine
                     }
                     else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
                     {
-                        Component existing = objects.Where(g => g.transform.root.gameObject.sceneData == scene)
-                            .SelectMany(g => g.components).FirstOrDefault(x => t.IsInstanceOfType(x));
+                        Component[] found = objects.Where(g => g.transform.root.gameObject.sceneData == scene)
+                            .SelectMany(g => g.components).Where(x => t.IsInstanceOfType(x)).Take(2).ToArray();
+                        Component existing = found.Length == 1 ? found[0] : null;
                         if (existing == null)
                         {
                             GameObject placeholder = new GameObject(f.Name);

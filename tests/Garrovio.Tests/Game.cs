@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace Garrovio.Tests
@@ -34,6 +35,16 @@ namespace Garrovio.Tests
         public Game Boot() { return Run("wait 12", "click Continue", "wait 3"); }
 
         public string Screen { get { return Host.Screen(); } }
+
+        /// <summary>The screen's lines for the last object of that name (the newest scene's) and what it holds.</summary>
+        public string Shown(string name)
+        {
+            string[] lines = Screen.Split('\n');
+            int at = Array.FindLastIndex(lines, l => l.TrimStart() == name || l.TrimStart().StartsWith(name + " ["));
+            if (at < 0) { return ""; }
+            int depth = lines[at].Length - lines[at].TrimStart().Length;
+            return string.Join("\n", lines.Skip(at).TakeWhile((l, i) => i == 0 || l.Length - l.TrimStart().Length > depth));
+        }
 
         /// <summary>Quits and starts the program again on the same data folder.</summary>
         public Game Restart()

@@ -57,7 +57,7 @@ namespace Garrovio.Tests
         }
 
         [Fact]
-        public void ThreeStarsShowTheResultPayTheRewardsAndUnlockTheNextLevel()
+        public void ThreeStarsShowTheWinPayTheRewardsAndUnlockTheNextLevelOnTheMap()
         {
             Game game = Play("level002", "level002");
             int cash = Factory.Get<PlayerData>().Cash.Value;
@@ -68,6 +68,19 @@ namespace Garrovio.Tests
             Assert.Equal(Status.ThreeStar, Factory.Get<PlayerData>().GetProgressionData("level002").starsAcquired);
             Assert.True(Factory.Get<PlayerData>().Cash.Value > cash);
             Assert.True(Factory.Get<PlayerData>().HasProgression("level003"));
+            // only the win window, with the stat it raised, the three stars' shines and the cash paid
+            string result = game.Shown("Result");
+            Assert.Contains("WinText [text \"Shooting Skill Improved\"]", result);
+            Assert.DoesNotContain("Lose", result);
+            Assert.Contains("Shine3 [image", result);
+            Assert.Contains("Value [text \"+" + (Factory.Get<PlayerData>().Cash.Value - cash) + "\"]", game.Shown("CoinRewards"));
+
+            // back on the map, each button shows its own level's progress
+            game.Run("click Back", "wait 4");
+            Assert.Equal(3, game.Shown("level002").Split("image star0").Length - 1);
+            Assert.Contains("Number [text \"3\"]", game.Shown("level003"));
+            Assert.DoesNotContain("Lock", game.Shown("level003"));
+            Assert.Contains("Lock [image lock0", game.Shown("level004"));
         }
     }
 }

@@ -14,6 +14,10 @@ namespace Garrovio.Tests
             Game game = ToMap();
             Assert.Contains("Title [text \"Level 1: Dribbling\"]", game.Screen);
             Assert.Contains("Energy [text \"1\"]", game.Screen);
+            Assert.Contains("Number [text \"1\"]", game.Shown("level001"));
+            Assert.DoesNotContain("Lock", game.Shown("level001"));
+            Assert.Contains("Lock [image lock0", game.Shown("level002"));
+            Assert.DoesNotContain("Number", game.Shown("level002"));
             game.Run("click level002/Select");
             Assert.Contains("LOCKED! Title:Level 2", game.Log.ToString());
 

@@ -83,6 +83,8 @@ namespace Garrovio.Tests
             while (game.Screen.Contains("Scene VisualNovel")) { game.Run("click Next", "wait 1"); }
             game.Run("wait 3");
             Assert.Contains("Scene Result", game.Screen);
+            Assert.Contains("LoseText [text \"More Practice\"]", game.Shown("Lose"));
+            Assert.DoesNotContain("Win [", game.Screen);
             Assert.DoesNotContain("EndNow [button]", game.Screen);
             Assert.DoesNotContain("Exception", game.Log.ToString());
         }
