@@ -16,12 +16,18 @@ namespace Garrovio.Tests
 
         public static Game Play(string level, bool tutorials, params string[] unlocked)
         {
+            Game game = CutScene(level, tutorials, unlocked);
+            while (game.Screen.Contains("Scene VisualNovel")) { game.Run("click Next", "wait 1"); }
+            return game.Run("wait 6");
+        }
+
+        /// <summary>Boots and opens the level's cut scene from the map.</summary>
+        private static Game CutScene(string level, bool tutorials, params string[] unlocked)
+        {
             Game game = new Game().Boot();
             if (!tutorials) { foreach (string key in Tutorials) { Garrovio.Tutorial.TutorialBase.UpdateTutorialStatus(key, 1); } }
             foreach (string name in unlocked) { Factory.Get<PlayerData>().CreateNextLevel(name, Status.Unlocked); }
-            game.Run("click Play", "wait 3", "click " + level + "/Select", "wait 1", "click InfoBoard/Play", "wait 3");
-            while (game.Screen.Contains("Scene VisualNovel")) { game.Run("click Next", "wait 1"); }
-            return game.Run("wait 6");
+            return game.Run("click Play", "wait 3", "click " + level + "/Select", "wait 1", "click InfoBoard/Play", "wait 3");
         }
 
         /// <summary>A swipe up as long as the shooting meter's target asks (a make), or far off it (a miss).</summary>
@@ -34,9 +40,14 @@ namespace Garrovio.Tests
         }
 
         [Fact]
-        public void ShootingLevelStartsWithItsHud()
+        public void ShootingLevelLoadsBehindTheLoadingScreenAndStartsWithItsHud()
         {
-            Game game = Play("level002", "level002");
+            Game game = CutScene("level002", false, "level002");
+            for (int i = 0; i < 6 && !game.Screen.Contains("Loading00"); i++) { game.Run("wait 0.7", "click Next", "wait 0.3"); }
+            Assert.Matches(@"Loading00\d \[image Loading00\d alpha 0\.[1-9]", game.Shown("Preloader"));
+            Assert.DoesNotContain("HUD", game.Screen);
+            game.Run("wait 6");
+            Assert.DoesNotContain("Loading00", game.Screen);
             string screen = game.Screen;
             Assert.Equal(5, screen.Split('\n').Count(l => l.Contains("Ball(Clone)")));
             Assert.Contains("Scene EnvironmentTraining", screen);

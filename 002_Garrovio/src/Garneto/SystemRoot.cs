@@ -214,9 +214,13 @@ namespace Garneto
             });
         }
 
+        /// <summary>The loading screen comes up first; the kernel loads the level behind it and fades it out.</summary>
         private void OnLoadLevel(ISignalParameters parameters)
         {
-            Show(EScene.GameKernel, "EmptyState");
+            Garrovio.Kernel.Preloader preloader = GetScene<Garrovio.Kernel.Preloader>(EScene.Preloader);
+            preloader.DisplayLoading()
+                .Then(_ => preloader.FadeInPromise())
+                .Then(_ => Show(EScene.GameKernel, "EmptyState"));
         }
 
         private void OnShowResult(ISignalParameters parameters)
