@@ -263,6 +263,11 @@ public class VNManager : MonoBehaviour {
 	/// </summary>
 	public void NextSegment()
     {
+        // no segment is on screen until StartVN: the cut scene can't be closed before it has started
+        if (currentScene.segmentDataList.Count == 0)
+        {
+            return;
+        }
         Factory.Get<AudioPlayer>().PlaySFX(SFX.CutsceneClick);
         if (segmentNumber < currentScene.segmentDataList.Count - 1)
         {

@@ -21,7 +21,8 @@ namespace UnityEngine
         /// time and input, as a fresh start of the program.</summary>
         public static void Reset()
         {
-            foreach (GameObject root in Engine.AllObjects().Where(g => g.transform.parent == null)) { Engine.DestroyNow(root); }
+            // newest first, so the System scene's services outlast the other scenes' OnDisable and OnDestroy
+            foreach (GameObject root in Engine.AllObjects().Where(g => g.transform.parent == null).Reverse()) { Engine.DestroyNow(root); }
             Engine.Reset();
             SceneManager.Reset();
             Time.Reset();
@@ -91,7 +92,8 @@ namespace UnityEngine
         /// <summary>Ends the run as the player does on quit: every object gets OnDisable and OnDestroy, PlayerPrefs are saved.</summary>
         public static void Quit()
         {
-            foreach (GameObject root in Engine.AllObjects().Where(g => g.transform.parent == null)) { Engine.DestroyNow(root); }
+            // newest first, so the System scene's services outlast the other scenes' OnDisable and OnDestroy
+            foreach (GameObject root in Engine.AllObjects().Where(g => g.transform.parent == null).Reverse()) { Engine.DestroyNow(root); }
             PlayerPrefs.Save();
         }
 

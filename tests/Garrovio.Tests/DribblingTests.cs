@@ -59,15 +59,23 @@ namespace Garrovio.Tests
             game.Run("click Right", "wait 0.5");
             Assert.Equal(-1, Lane());
 
-            // chase the stars past the last wave, into new patterns, up to three stars and the results
-            int performance = session.PerformanceCount;
-            for (int i = 0; i < 2000 && !game.Screen.Contains("Scene VisualNovel"); i++) { StepTowards(game, LaneShowing(NodePositionType.BONUS), false); }
-            Assert.True(session.PerformanceCount > performance);
+            // chase the stars past the last wave, into new patterns, up to three stars (the third late in its row, so
+            // the next row's star is taken before the results) and the results, shown and paid once
+            int performance = session.PerformanceCount, goal = Factory.Get<LevelManager>().Level.Star3Requirement, cash = Factory.Get<PlayerData>().Cash.Value;
+            FieldInfo row = typeof(DribblingLogic).GetField("currentLevel", BindingFlags.Instance | BindingFlags.NonPublic);
+            for (int i = 0; i < 2000 && !game.Screen.Contains("Scene VisualNovel"); i++)
+            {
+                bool hold = session.PerformanceCount == goal - 1 && ((DribblingLevelData)row.GetValue(Factory.Get<DribblingControls>().GetComponent<DribblingLogic>())).CurrentDuration > 0.5f;
+                if (hold) { game.Run("wait 0.1"); } else { StepTowards(game, LaneShowing(NodePositionType.BONUS), false); }
+            }
+            Assert.True(session.PerformanceCount > goal);
             Assert.True(session.DribblingNextRowCount.Value > 6);
             while (game.Screen.Contains("Scene VisualNovel")) { game.Run("click Next", "wait 1"); }
             game.Run("wait 3");
             Assert.Contains("Scene Result", game.Screen);
             Assert.Equal(Status.ThreeStar, Factory.Get<PlayerData>().GetProgressionData("level001").starsAcquired);
+            Assert.Equal(2, game.Log.ToString().Split("Show Scene:VisualNovel").Length - 1);
+            Assert.Equal(cash + Factory.Get<LevelManager>().Level.Star3CashReward, Factory.Get<PlayerData>().Cash.Value);
             Assert.DoesNotContain("Exception", game.Log.ToString());
         }
 

@@ -40,13 +40,17 @@ namespace Garrovio.Tests
         [Fact]
         public void CutSceneShowsEachLineThenGoesOnToTheLevel()
         {
-            Game game = ToMap().Run("click InfoBoard/Play", "wait 3");
+            Game game = ToMap().Run("click InfoBoard/Play");
+            for (int i = 0; i < 100 && !game.Screen.Contains("Scene VisualNovel"); i++) { game.Run("wait 0.02"); }
+            // a Next before the cut scene has started is not taken
+            game.Run("click Next", "wait 3");
             Assert.Contains("Line [text \"Today we work on dribbling.\"]", game.Screen);
             game.Run("click Next", "wait 1");
             Assert.DoesNotContain("Today we work on dribbling.", game.Screen);
             game.Run("click Next", "wait 1", "click Next", "wait 2");
             Assert.Contains("Scene GameKernel", game.Screen);
             Assert.DoesNotContain("Scene VisualNovel", game.Screen);
+            Assert.DoesNotContain("Exception", game.Log.ToString());
         }
     }
 }

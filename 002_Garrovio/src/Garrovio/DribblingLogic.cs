@@ -581,8 +581,9 @@ public class DribblingLogic : GameplayLogic, IGameplayLogic
 
             EnvironmentManager.Instance.DribblingPositionSet.GetNode(currentPlayerPosition).ShowAcquire();
 
-            // make sure this check is after the bonus logic
-            Factory.Get<GameProgressManager>().HasReachedThreeStarGoal( () => { ShowCutScene(); } );
+            // make sure this check is after the bonus logic: the star that reaches the goal ends the level, once
+            if ( Factory.Get<SessionData>().PerformanceCount == Factory.Get<LevelManager>().Level.Star3Requirement )
+            { ShowCutScene(); }
             Factory.Get<SessionData>().DribblingCollectedToken.Value += 1;
         }
     }
