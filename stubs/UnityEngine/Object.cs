@@ -233,6 +233,16 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
+    /// <summary>Waits in unscaled time, so a paused game (Time.timeScale 0) does not hold it.</summary>
+    public class WaitForSecondsRealtime : IEnumerator
+    {
+        private readonly float until;
+        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return Time.realtimeSinceStartup < until; }
+        public void Reset() { }
+    }
+
     public class WaitForEndOfFrame : YieldInstruction { }
 
     public class AsyncOperation : YieldInstruction, IPending

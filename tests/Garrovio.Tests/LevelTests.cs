@@ -12,19 +12,20 @@ namespace Garrovio.Tests
 
         /// <summary>Boots, opens the map with the given levels playable, and plays one through its cut scene (its tutorial
         /// marked done unless tutorials).</summary>
-        public static Game Play(string level, params string[] unlocked) { return Play(level, false, unlocked); }
+        public static Game Play(string level, params string[] unlocked) { return Play(new Game().Boot(), level, false, unlocked); }
 
-        public static Game Play(string level, bool tutorials, params string[] unlocked)
+        public static Game Play(string level, bool tutorials, params string[] unlocked) { return Play(new Game().Boot(), level, tutorials, unlocked); }
+
+        public static Game Play(Game game, string level, bool tutorials, params string[] unlocked)
         {
-            Game game = CutScene(level, tutorials, unlocked);
+            CutScene(game, level, tutorials, unlocked);
             while (game.Screen.Contains("Scene VisualNovel")) { game.Run("click Next", "wait 1"); }
             return game.Run("wait 6");
         }
 
-        /// <summary>Boots and opens the level's cut scene from the map.</summary>
-        private static Game CutScene(string level, bool tutorials, params string[] unlocked)
+        /// <summary>From the main menu, opens the level's cut scene from the map.</summary>
+        private static Game CutScene(Game game, string level, bool tutorials, params string[] unlocked)
         {
-            Game game = new Game().Boot();
             if (!tutorials) { foreach (string key in Tutorials) { Garrovio.Tutorial.TutorialBase.UpdateTutorialStatus(key, 1); } }
             foreach (string name in unlocked) { Factory.Get<PlayerData>().CreateNextLevel(name, Status.Unlocked); }
             return game.Run("click Play", "wait 3", "click " + level + "/Select", "wait 1", "click InfoBoard/Play", "wait 3");
@@ -42,7 +43,7 @@ namespace Garrovio.Tests
         [Fact]
         public void ShootingLevelLoadsBehindTheLoadingScreenAndStartsWithItsHud()
         {
-            Game game = CutScene("level002", false, "level002");
+            Game game = CutScene(new Game().Boot(), "level002", false, "level002");
             for (int i = 0; i < 6 && !game.Screen.Contains("Loading00"); i++) { game.Run("wait 0.7", "click Next", "wait 0.3"); }
             Assert.Matches(@"Loading00\d \[image Loading00\d alpha 0\.[1-9]", game.Shown("Preloader"));
             Assert.DoesNotContain("HUD", game.Screen);

@@ -11,7 +11,7 @@ namespace Garrovio.Tests
     public class OnlineTests
     {
         /// <summary>The game server stand-in, in this process, on a free port of 127.0.0.1.</summary>
-        private static Server Start(string version)
+        internal static Server Start(string version)
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

@@ -1,7 +1,5 @@
 using System.Linq;
-using System.Reflection;
 using Common.Utils;
-using Garneto;
 using Garrovio.Data;
 using UnityEngine;
 using UnityEngine.UI;
@@ -63,34 +61,35 @@ namespace Garrovio.Tests
         }
 
         [Fact]
-        public void IAPPopupListsThePearlPacksAndAPurchaseGrantsNothing()
+        public void IAPPopupFromTheSecondWindShortOfPearlsListsThePearlPacksAndAPurchaseGrantsNothing()
         {
-            Game game = new Game().Boot();
-            // offline (the InternetBlocker's Continue), the popup says so and lists nothing
-            S88Signals.ON_POPUP_SHOP_IAP.ClearParameters();
-            S88Signals.ON_POPUP_SHOP_IAP.Dispatch();
-            game.Run("wait 1");
-            Assert.Contains("NoInternet [text \"No internet connection\"]", game.Screen);
-            Assert.DoesNotContain("Pack(Clone)", game.Screen);
-            game.Run("click PopupIAP/Close", "wait 1");
-            Assert.DoesNotContain("Scene PopupIAP", game.Screen);
+            using (GameServer.Server server = OnlineTests.Start("1.0"))
+            {
+                // online, out of balls with too few pearls for the second wind: Keep Playing opens the popup
+                Game game = LevelTests.Play(new Game(server: server.Address).Run("wait 12"), "level002", false, "level002");
+                PlayerData player = Factory.Get<PlayerData>();
+                player.Pearls.Value = 0;
+                for (int i = 0; i < 6 && !game.Screen.Contains("EndNow [button]"); i++) { LevelTests.Shoot(game, false); }
+                game.Run("click KeepPlaying", "wait 3");
+                Assert.Equal(2, game.Screen.Split('\n').Count(l => l.Contains("Pack(Clone)")));
+                Assert.Contains("Name [text \"pouch_of_gems\"]", game.Screen);
+                Assert.Contains("Value [text \"60\"]", game.Screen);
+                Assert.Contains("Price [text \"0.99 XXX\"]", game.Screen);
 
-            // with the connection back (no server runs here, so the test clears the offline flag)
-            typeof(BarangayDataHandler).GetField("offlineMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Factory.Get<BarangayDataHandler>(), false);
-            S88Signals.ON_POPUP_SHOP_IAP.Dispatch();
-            game.Run("wait 2");
-            Assert.Equal(2, game.Screen.Split('\n').Count(l => l.Contains("Pack(Clone)")));
-            Assert.Contains("Name [text \"pouch_of_gems\"]", game.Screen);
-            Assert.Contains("Value [text \"60\"]", game.Screen);
-            Assert.Contains("Price [text \"0.99 XXX\"]", game.Screen);
+                int cash = player.Cash.Value;
+                game.Run("click Purchase", "wait 1");
+                Assert.Contains("pouch_of_gems not paid, nothing granted", game.Log.ToString());
+                Assert.Equal(cash, player.Cash.Value);
+                Assert.Equal(0, player.Pearls.Value);
 
-            game.Run("click Purchase", "wait 1");
-            Assert.Contains("pouch_of_gems not paid, nothing granted", game.Log.ToString());
-            Assert.Equal(100, Factory.Get<PlayerData>().Cash.Value);
-            Assert.Equal(10, Factory.Get<PlayerData>().Pearls.Value);
-            game.Run("click PopupIAP/Close", "wait 1");
-            Assert.DoesNotContain("Scene PopupIAP", game.Screen);
-            Assert.DoesNotContain("Exception", game.Log.ToString());
+                // closed, the second wind is back and End Now ends the level
+                game.Run("click PopupIAP/Close", "wait 1", "click EndNow", "wait 6");
+                Assert.DoesNotContain("Scene PopupIAP", game.Screen);
+                while (game.Screen.Contains("Scene VisualNovel")) { game.Run("click Next", "wait 1"); }
+                game.Run("wait 3");
+                Assert.Contains("Scene Result", game.Screen);
+                Assert.DoesNotContain("Exception", game.Log.ToString());
+            }
         }
     }
 }

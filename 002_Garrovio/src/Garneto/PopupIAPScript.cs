@@ -105,7 +105,7 @@ namespace Garneto
 			
 			foreach (Product product in Factory.Get<IAPManager>().GetProductsInfo())
 			{
-				yield return new WaitForSeconds (0.25f);
+				yield return new WaitForSecondsRealtime (0.25f);
 				ProductMetadata productMeta = new ProductMetadata();
 				ProductDefinition productDef = new ProductDefinition();
 				if (productMeta != null)
