@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class BezierPoint : MonoBehaviour
 {
-    public enum HandleStyle { Connected, Broken, None }
+    public enum HandleStyle { Connected, None }
 
     [SerializeField] private HandleStyle style = HandleStyle.Connected;
     [SerializeField] private Vector3 firstHandle;

@@ -186,8 +186,6 @@ namespace UniRx
         private readonly ObserverList<T> observers = new ObserverList<T>();
         private bool completed;
 
-        internal bool IsCompleted { get { return completed; } }
-
         public IDisposable Subscribe(IObserver<T> observer)
         {
             if (completed)

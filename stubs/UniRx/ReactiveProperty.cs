@@ -73,7 +73,6 @@ namespace UniRx
     public class FloatReactiveProperty : ReactiveProperty<float>
     {
         public FloatReactiveProperty() { }
-        public FloatReactiveProperty(float initialValue) : base(initialValue) { }
     }
 
     [Serializable]

@@ -10,13 +10,9 @@ namespace UnityEngine
     {
         internal AndroidJavaObject() { throw NoJava(); }
 
-        public AndroidJavaObject(string className, params object[] args) { throw NoJava(); }
-
         internal static Exception NoJava() { return new PlatformNotSupportedException("AndroidJavaObject: there is no Java VM; Android calls work only on Android."); }
 
         public T Call<T>(string methodName, params object[] args) { throw NoJava(); }
-
-        public void Call(string methodName, params object[] args) { throw NoJava(); }
 
         public T CallStatic<T>(string methodName, params object[] args) { throw NoJava(); }
 

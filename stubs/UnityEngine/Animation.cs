@@ -18,11 +18,6 @@ namespace UnityEngine
             this.stateName = stateName;
             this.time = time;
         }
-
-        public bool IsName(string name) { return name != null && name == stateName; }
-
-        /// <summary>Seconds in the state (no clip gives a length here, so a state's length counts as 1 s).</summary>
-        public float normalizedTime { get { return time; } }
     }
 
     /// <summary>Script on an animator state: Unity calls it as the state is entered, updated and left.</summary>
@@ -75,7 +70,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps its parameters (triggers stay set until a transition consumes them or ResetTrigger) and its current
+    /// Keeps the parameters its transitions read (triggers stay set until a transition consumes them) and its current
     /// state. With a controller, it enters the default state at its first update, takes the controller's
     /// transitions and calls the states' behaviours (OnStateEnter, OnStateUpdate, OnStateExit). It updates at each
     /// physics step, as an animator in Unity's "Animate Physics" mode does. As in Unity, disabling the animator
@@ -85,8 +80,6 @@ namespace UnityEngine
     {
         private static readonly List<Animator> all = new List<Animator>();
 
-        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        private readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         private readonly HashSet<string> triggers = new HashSet<string>();
         [NonSerialized] private string state;
@@ -97,13 +90,9 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
         public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
-        public void SetInteger(string name, int value) { ints[name] = value; }
-        public int GetInteger(string name) { return ints.TryGetValue(name, out int v) ? v : 0; }
-        public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
+        public void SetInteger(string name, int value) { }
+        public void SetFloat(string name, float value) { }
 
         /// <summary>Goes to the state at once (leaving the current one, whose behaviours get OnStateExit).</summary>
         public void Play(string stateName)
@@ -121,8 +110,6 @@ namespace UnityEngine
 
         private void OnDisable()
         {
-            floats.Clear();
-            ints.Clear();
             bools.Clear();
             triggers.Clear();
             state = null;
@@ -193,16 +180,6 @@ namespace UnityEngine
 
     public struct Keyframe
     {
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
-
         public float time { get; set; }
         public float value { get; set; }
         public float inTangent { get; set; }
@@ -220,22 +197,6 @@ namespace UnityEngine
         private Keyframe[] keyframes = new Keyframe[0];
 
         public AnimationCurve() { }
-
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public Keyframe[] keys
-        {
-            get { return (Keyframe[])(keyframes ?? new Keyframe[0]).Clone(); }
-            set { keyframes = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
-        }
-
-        public int length { get { return keyframes == null ? 0 : keyframes.Length; } }
 
         public float Evaluate(float time)
         {

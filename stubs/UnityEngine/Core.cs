@@ -100,7 +100,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return button == 0 && !pointer.HasValue && previousPointer.HasValue; }
         public static bool GetKeyDown(KeyCode key) { return keyDown == key && key != KeyCode.None; }
         public static bool GetKeyUp(KeyCode key) { return keyUp == key && key != KeyCode.None; }
-        public static bool GetKey(KeyCode key) { return keyHeld == key && key != KeyCode.None; }
         public static int touchCount { get { return pointer.HasValue || previousPointer.HasValue ? 1 : 0; } }
 
         public static Touch GetTouch(int index)
@@ -111,8 +110,6 @@ namespace UnityEngine
                 : (previousPointer.Value - pointer.Value).magnitude == 0f ? TouchPhase.Stationary : TouchPhase.Moved;
             return new Touch { position = at, deltaPosition = previousPointer.HasValue ? at - previousPointer.Value : Vector2.zero, phase = phase, tapCount = 1 };
         }
-
-        public static Touch[] touches { get { return touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) }; } }
     }
 
     public static class Screen
@@ -121,7 +118,7 @@ namespace UnityEngine
         public static int height { get { return 1080; } }
     }
 
-    public enum RuntimePlatform { LinuxEditor = 16, LinuxPlayer = 13, Android = 11, IPhonePlayer = 8, WindowsEditor = 7 }
+    public enum RuntimePlatform { LinuxEditor = 16, Android = 11, IPhonePlayer = 8 }
 
     public static class Application
     {
@@ -171,12 +168,8 @@ namespace UnityEngine
         internal static void Reset() { values = null; }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void SetInt(string key, int value) { Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
-        public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue; }
         public static void SetString(string key, string value) { Values[key] = value; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
@@ -187,7 +180,6 @@ namespace UnityEngine
         private readonly string content;
         public TextAsset(string text) { content = text; }
         public string text { get { return content; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
         public override string ToString() { return content; }
     }
 
@@ -212,8 +204,6 @@ namespace UnityEngine
             return file == null ? null : Read(file) as T;
         }
 
-        public static Object[] LoadAll(string path) { return LoadAll<TextAsset>(path); }
-
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string folder = Path.Combine(Root, path);
@@ -230,23 +220,15 @@ namespace UnityEngine
         private static void Write(string prefix, object message) { Output.WriteLine(prefix + message); }
 
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
         public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 
-    public class UnityException : Exception
-    {
-        public UnityException(string message) : base(message) { }
-    }
+    public class UnityException : Exception { }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
@@ -272,7 +254,6 @@ namespace UnityEngine
     {
         internal readonly Type[] Types;
         public RequireComponent(Type type) { Types = new[] { type }; }
-        public RequireComponent(Type type, Type type2) { Types = new[] { type, type2 }; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

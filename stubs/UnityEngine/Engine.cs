@@ -362,11 +362,6 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerator InvokeLater(MonoBehaviour target, string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Send(target, methodName);
-        }
         #endregion
 
         #region Serializer

@@ -20,11 +20,6 @@ namespace UnityEngine.EventSystems
         void OnEndDrag(PointerEventData eventData);
     }
 
-    /// <summary>The pointer's screen position and its movement since the last event.</summary>
-    public class PointerEventData
-    {
-        public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-    }
+    /// <summary>The pointer event a drag handler gets (no handler reads from it).</summary>
+    public class PointerEventData { }
 }

@@ -60,7 +60,6 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        public bool isDone { get { return done; } }
         public string error { get { return done ? failure : null; } }
 
         public string text

@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
 
-        public int GetInstanceID() { return RuntimeHelpers.GetHashCode(this); }
-
         private static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
         public static implicit operator bool(Object o) { return !IsNull(o); }
@@ -37,17 +35,9 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
 
-        public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
-
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
         public static void DontDestroyOnLoad(Object target) { Engine.DontDestroyOnLoad(target); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null); }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Instantiate(original, parent); }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Engine.Instantiate(original, parent); }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
@@ -62,8 +52,6 @@ namespace UnityEngine
             t.rotation = rotation;
             return clone;
         }
-
-        public static Object Instantiate(Object original) { return Engine.Instantiate(original, null); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
@@ -125,8 +113,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
 
-        public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
-
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -148,11 +134,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-
-        public static GameObject Find(string name)
-        {
-            return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-        }
     }
 
     public class Component : Object
@@ -163,11 +144,8 @@ namespace UnityEngine
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
@@ -196,10 +174,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
 
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-
-        public void Invoke(string methodName, float time) { StartCoroutine(Engine.InvokeLater(this, methodName, time)); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -250,6 +224,5 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         bool IPending.Done { get { return isDone; } }
         public float progress { get { return isDone ? 1f : 0.5f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }

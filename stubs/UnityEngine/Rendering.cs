@@ -68,7 +68,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
     }
 
@@ -79,24 +78,18 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
     }
 
-    /// <summary>Keeps the vertices, normals and triangles it is given; RecalculateBounds computes bounds.</summary>
+    /// <summary>Keeps the vertices it is given, which RecalculateBounds and SetTriangles' check read.</summary>
     public sealed class Mesh : Object
     {
         private readonly List<Vector3> vertexList = new List<Vector3>();
-        private readonly List<Vector3> normalList = new List<Vector3>();
-        private readonly List<int> triangleList = new List<int>();
 
         public Mesh() { }
 
-        public Vector3[] vertices { get { return vertexList.ToArray(); } set { vertexList.Clear(); vertexList.AddRange(value); } }
-        public Vector3[] normals { get { return normalList.ToArray(); } set { normalList.Clear(); normalList.AddRange(value); } }
-        public int[] triangles { get { return triangleList.ToArray(); } set { SetTriangles(value, 0); } }
-        public int vertexCount { get { return vertexList.Count; } }
         public Bounds bounds { get; set; }
 
         public void SetVertices(List<Vector3> inVertices) { vertexList.Clear(); vertexList.AddRange(inVertices); }
 
-        public void SetNormals(List<Vector3> inNormals) { normalList.Clear(); normalList.AddRange(inNormals); }
+        public void SetNormals(List<Vector3> inNormals) { }
 
         public void SetTriangles(List<int> inTriangles, int submesh) { SetTriangles(inTriangles.ToArray(), submesh); }
 
@@ -111,8 +104,6 @@ namespace UnityEngine
                     return;
                 }
             }
-            triangleList.Clear();
-            triangleList.AddRange(inTriangles);
         }
 
         public void RecalculateBounds()
@@ -127,35 +118,14 @@ namespace UnityEngine
             bounds = new Bounds((min + max) * 0.5f, max - min);
         }
 
-        /// <summary>Empties the mesh (vertices, normals, triangles), as Unity's Clear().</summary>
-        public void Clear()
-        {
-            vertexList.Clear();
-            normalList.Clear();
-            triangleList.Clear();
-        }
+        /// <summary>Empties the mesh, as Unity's Clear().</summary>
+        public void Clear() { vertexList.Clear(); }
     }
 
-    /// <summary>No particles are simulated: Play and Stop set isPlaying, on the children's systems too.</summary>
+    /// <summary>No particles are simulated: Play shows nothing.</summary>
     public class ParticleSystem : Component
     {
-        [NonSerialized] private bool playing;
-
-        public bool isPlaying { get { return playing; } }
-
-        public void Play() { Play(true); }
-
-        public void Play(bool withChildren) { SetPlaying(true, withChildren); }
-
-        public void Stop() { Stop(true); }
-
-        public void Stop(bool withChildren) { SetPlaying(false, withChildren); }
-
-        private void SetPlaying(bool value, bool withChildren)
-        {
-            if (!withChildren) { playing = value; return; }
-            foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>(true)) { system.playing = value; }
-        }
+        public void Play() { }
     }
 
     public class Light : Behaviour { }

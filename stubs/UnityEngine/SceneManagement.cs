@@ -23,7 +23,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return data == null ? null : data.name; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
-        public bool IsValid() { return data != null; }
         public int handle { get { return data == null ? 0 : data.GetHashCode(); } }
 
         public GameObject[] GetRootGameObjects()
@@ -37,8 +36,6 @@ namespace UnityEngine.SceneManagement
             return Engine.AllObjects().Where(g => g.transform.parent == null && g.sceneData == me).ToArray();
         }
 
-        public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-        public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
         public override bool Equals(object obj) { return obj is Scene s && s.data == data; }
         public override int GetHashCode() { return handle; }
     }
@@ -63,7 +60,6 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount { get { return loaded.Count; } }
         public static Scene GetSceneAt(int index) { return new Scene(loaded[index]); }
-        public static Scene GetActiveScene() { return new Scene(ActiveSceneData); }
 
         public static bool SetActiveScene(Scene scene)
         {
@@ -74,11 +70,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetSceneByName(string name) { return new Scene(loaded.FirstOrDefault(d => d.name == name)); }
 
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
         public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -102,12 +94,6 @@ namespace UnityEngine.SceneManagement
             loaded.Remove(scene.data);
             if (ActiveSceneData == scene.data) { ActiveSceneData = loaded.FirstOrDefault(); }
             return true;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            UnloadScene(sceneName);
-            return new AsyncOperation { isDone = true };
         }
 
         public static void MoveGameObjectToScene(GameObject go, Scene scene)

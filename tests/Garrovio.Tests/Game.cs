@@ -12,12 +12,14 @@ namespace Garrovio.Tests
         public readonly string Data;
         public readonly string Server;
         public Player.Session Session;
+        private static bool started;
 
         public Game(string data = null, string server = "http://127.0.0.1:9")
         {
-            // the previous test's program ends in its own data folder
+            // the previous test's program, if any, ends in its own data folder
             Debug.Output = TextWriter.Null;
-            Host.Quit();
+            if (started) { Host.Quit(); }
+            started = true;
             Data = data ?? Directory.CreateTempSubdirectory("garrovio").FullName;
             System.Environment.SetEnvironmentVariable("GARROVIO_DATA", Data);
             Server = server;

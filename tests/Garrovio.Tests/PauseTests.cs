@@ -22,19 +22,6 @@ namespace Garrovio.Tests
             Assert.DoesNotContain("Scene GameKernel", game.Screen);
         }
 
-        [Fact]
-        public void OutOfBallsSecondWindPricesInPearlsAndKeepPlayingGivesABallBack()
-        {
-            Game game = LevelTests.Play("level002", "level002");
-            for (int i = 0; i < 5 && !game.Screen.Contains("SecondWind"); i++) { LevelTests.Shoot(game, false); }
-            Assert.Contains("Price [text", game.Screen);
-            int pearls = Factory.Get<PlayerData>().Pearls.Value;
-            game.Run("click KeepPlaying", "wait 2");
-            Assert.Equal(pearls - 1, Factory.Get<PlayerData>().Pearls.Value);
-            Assert.Equal(1, Factory.Get<SessionData>().BallCount);
-            Assert.DoesNotContain("Scene PopUpCollection", game.Screen);
-        }
-
         /// <summary>Out of balls again and again: the price goes 1, 1, 2, 3, 5 pearls; short of pearls the IAP popup
         /// opens; Watch Video (no ad ever shows) gives the ball back at once; End Now gives the results.</summary>
         [Fact]

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Garneto;
 using UnityEngine;
@@ -14,28 +13,26 @@ namespace Garrovio.Tests
         [Fact]
         public void SplashFadesItsImagesInTurnAndSignalsDoneOnce()
         {
-            StringWriter log = new StringWriter();
-            Player.Session session = new Player.Session(log);
+            Game game = new Game();
             int done = 0;
             S88Signals.ON_SPLASH_DONE.AddListener(p => done++);
 
-            session.Execute("wait 1");
+            game.Run("wait 1");
             Image[] images = Object.FindObjectOfType<SplashRoot>().GetComponentsInChildren<Image>(true);
             Assert.Equal(3, images.Length);
             Assert.InRange(images[0].color.a, 0.5f, 0.8f);
             Assert.False(images[1].gameObject.activeSelf);
 
-            session.Execute("wait 4");
+            game.Run("wait 4");
             Assert.True(images[1].gameObject.activeSelf);
             Assert.Equal(0, done);
 
-            session.Execute("tap 10 10");
-            session.Execute("wait 0.1");
+            game.Run("tap 10 10", "wait 0.1");
             Assert.True(images[2].gameObject.activeSelf);
 
-            session.Execute("wait 5");
+            game.Run("wait 5");
             Assert.Equal(1, done);
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", game.Log.ToString());
         }
     }
 }

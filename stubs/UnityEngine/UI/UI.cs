@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : Behaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
@@ -18,7 +17,6 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public float fillAmount = 1f;
-        public bool preserveAspect;
         public void SetNativeSize() { }
     }
 
@@ -27,11 +25,6 @@ namespace UnityEngine.UI
         public string text = "";
         public Font font;
         public int fontSize = 14;
-    }
-
-    public class Shadow : Behaviour
-    {
-        public Color effectColor = Color.black;
     }
 
     public class Selectable : Behaviour
@@ -91,7 +84,6 @@ namespace UnityEngine.UI
     {
         public RectTransform content;
         public bool horizontal = true;
-        public bool vertical = true;
         public Vector2 velocity;
         public Vector2 normalizedPosition;
         public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition = new Vector2(value, normalizedPosition.y); } }
@@ -99,7 +91,7 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : Behaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
         public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
         public Vector2 referenceResolution = new Vector2(800f, 600f);
     }
