@@ -21,13 +21,19 @@ namespace UnityEngine
         /// time and input, as a fresh start of the program.</summary>
         public static void Reset()
         {
-            // newest first, so the System scene's services outlast the other scenes' OnDisable and OnDestroy
-            foreach (GameObject root in Engine.AllObjects().Where(g => g.transform.parent == null).Reverse()) { Engine.DestroyNow(root); }
+            EndObjects();
             Engine.Reset();
             SceneManager.Reset();
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Reset();
+        }
+
+        /// <summary>Destroys every object, newest first, so the System scene's services outlast the other scenes'
+        /// OnDisable and OnDestroy.</summary>
+        private static void EndObjects()
+        {
+            foreach (GameObject root in Engine.AllObjects().Where(g => g.transform.parent == null).Reverse()) { Engine.DestroyNow(root); }
         }
 
         /// <summary>Loads the first scene before the first frame, as the player does.</summary>
@@ -92,8 +98,7 @@ namespace UnityEngine
         /// <summary>Ends the run as the player does on quit: every object gets OnDisable and OnDestroy, PlayerPrefs are saved.</summary>
         public static void Quit()
         {
-            // newest first, so the System scene's services outlast the other scenes' OnDisable and OnDestroy
-            foreach (GameObject root in Engine.AllObjects().Where(g => g.transform.parent == null).Reverse()) { Engine.DestroyNow(root); }
+            EndObjects();
             PlayerPrefs.Save();
         }
 
