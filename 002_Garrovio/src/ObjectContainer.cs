@@ -40,6 +40,7 @@ public class ObjectContainer : MonoBehaviour {
 			pair.Value.transform.SetParent (transform);
 		}
 		yield return new WaitForEndOfFrame ();
+		deferred.Resolve ();
 	}
 
 	public void AddToPool(string key, GameObject poolObject) {

@@ -47,7 +47,7 @@ public class ShopDataHandler : MonoBehaviour {
         {
             if (File.Exists(SHOP_DATA_PATH))
             {
-                var shopData = File.OpenText(SHOP_DATA_PATH).ReadToEnd();
+                var shopData = File.ReadAllText(SHOP_DATA_PATH);
                 LoadData(shopData);
             }
 
@@ -118,8 +118,6 @@ public class ShopDataHandler : MonoBehaviour {
 			if (Resources.Load<TextAsset> (RESOURCE_DEFAULT)) {
 				string shopData = Resources.Load<TextAsset> (RESOURCE_DEFAULT).text;
 				LoadData (shopData);
-			} else {
-				LoadDefaultDataFile ();
 			}
         }
 

@@ -136,7 +136,7 @@ public class UserDataHandler  : MonoBehaviour {
         if(File.Exists(userDataPath)) {
             // The file holds encrypted text. It is decrypted before MiniJSON parses it, and the
             // top level must be a JSON object for the dictionary cast to work.
-            var jsonStringFormat    = File.OpenText(userDataPath).ReadToEnd();
+            var jsonStringFormat    = File.ReadAllText(userDataPath);
             var jsonStringData      = Formatter.DecryptData(jsonStringFormat);
             var jsonData            = (Dictionary<string,object>)Json.Deserialize(jsonStringData);
 

@@ -205,6 +205,20 @@ namespace UniRx
                 observer.OnCompleted)));
         }
 
+        /// <summary>The source's values after its first count.</summary>
+        public static IObservable<T> Skip<T>(this IObservable<T> source, int count)
+        {
+            if (source == null) { throw new ArgumentNullException(nameof(source)); }
+            return Create<T>(observer =>
+            {
+                int skipped = 0;
+                return source.Subscribe(new ActionObserver<T>(
+                    value => { if (skipped < count) { skipped++; } else { observer.OnNext(value); } },
+                    observer.OnError,
+                    observer.OnCompleted));
+            });
+        }
+
         /// <summary>
         /// Collects the source's values and publishes them as one list each time windowBoundaries publishes
         /// (an empty list if none came); when either stream completes, what was collected is published, then the completion.

@@ -62,6 +62,25 @@ namespace Garrovio.Tests
         }
 
         [Fact]
+        public void TopBarFollowsThePurseAfterThePlayerDataIsReset()
+        {
+            Game game = new Game().Boot();
+            Factory.Get<PlayerData>().ResetPlayerData();
+            Factory.Get<PlayerData>().AddCash(50);
+            game.Run("wait 1");
+            Assert.Contains("CoinsText [text \"150\"]", game.Screen);
+        }
+
+        [Fact]
+        public void QuittingOnTheFirstFrameThrowsNothingFromTheGestureHandler()
+        {
+            Game game = new Game();
+            game.Session.Quit();
+            Assert.Contains("GestureHandler::OnDisable", game.Log.ToString());
+            Assert.DoesNotContain("GestureHandler.DisableRecognizers", game.Log.ToString());
+        }
+
+        [Fact]
         public void SavesAreEncryptedAndLoadedAgainAfterARestart()
         {
             Game game = new Game().Boot().Run("click Settings", "wait 1", "click SFX", "wait 1");

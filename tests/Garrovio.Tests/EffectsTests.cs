@@ -1,4 +1,6 @@
 using System.Linq;
+using Common.Utils;
+using Garrovio.Environment;
 using UnityEngine;
 using Xunit;
 
@@ -28,6 +30,18 @@ namespace Garrovio.Tests
             {
                 Assert.Equal(1f / 24f, sheet.sharedMaterial.mainTextureOffset.x, 4);
             }
+        }
+
+        /// <summary>The second wind clears the queue whatever plays; a fade that was running ends with it.</summary>
+        [Fact]
+        public void ClearingTheTransitionQueueStopsARunningFadeAndHidesTheCanvas()
+        {
+            Game game = new Game().Run("load Transitions", "wait 1", "click FADE", "wait 0.05");
+            Assert.Contains("Canvas", game.Shown("TransitionManager"));
+            Factory.Get<TransitionWindow>().ClearQueue();
+            game.Run("wait 1");
+            Assert.DoesNotContain("Canvas", game.Shown("TransitionManager"));
+            Assert.DoesNotContain("Exception", game.Log.ToString());
         }
     }
 }

@@ -241,7 +241,7 @@ namespace Garrovio
             fsm.Start(IDLE);
         }
 
-        public float GetDelta() { return Time.fixedDeltaTime; }
+        public float GetDelta() { return Time.unscaledDeltaTime; }
 
     }
 
@@ -376,7 +376,7 @@ namespace Garrovio
             followState.AddAction(new FsmDelegateAction(followState
                   , (FsmState state) =>
                   {
-                      timer += Time.fixedDeltaTime;
+                      timer += Time.unscaledDeltaTime;
                       time = timer / duration;
                       time = Mathf.Clamp01(time);
                       this.transform.position = bezier.Point(time);
@@ -389,7 +389,7 @@ namespace Garrovio
                           return;
                       }
 
-                      timer += Time.fixedDeltaTime;
+                      timer += Time.unscaledDeltaTime;
                       time = timer / duration;
                       time = Mathf.Clamp01(time);
                       this.transform.position = bezier.Point(time);

@@ -1,7 +1,10 @@
 using UnityEngine;
 
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Cryptography;
 
@@ -24,7 +27,7 @@ namespace Garrovio
             
             if ( File.Exists(filePath) ) {
                 
-                var formatter = new BinaryFormatter();
+                var formatter = new BinaryFormatter { Binder = new SavedTypes() };
                 var stream = File.Open(filePath, FileMode.Open);
                 
                 savedData = (T)formatter.Deserialize(stream);
@@ -67,6 +70,29 @@ namespace Garrovio
             }
             
             return resolvedPath + name + EXTENSION;
+        }
+        
+        /// <summary>
+        /// A saved file may name only the game's own types and the plain values and lists they hold;
+        /// any other type stops the load before it is built.
+        /// </summary>
+        private sealed class SavedTypes : SerializationBinder {
+            
+            public override System.Type BindToType(string assemblyName, string typeName) {
+                
+                var type = System.Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
+                
+                if ( !IsSaved(type) ) {
+                    throw new SerializationException(string.Format("{0} is not a saved type", typeName));
+                }
+                
+                return type;
+            }
+            
+            private static bool IsSaved(System.Type type) {
+                return type != null && (type.Assembly == typeof(Formatter).Assembly || type.IsPrimitive || type == typeof(string)
+                    || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && type.GetGenericArguments().All(IsSaved));
+            }
         }
         
         #endregion

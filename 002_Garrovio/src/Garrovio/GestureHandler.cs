@@ -88,6 +88,7 @@ namespace Garrovio {
       // Empties TouchKit's recognizer list, then detaches the handlers so the next
       // InitializeRecognizers does not subscribe them twice.
       TouchKit.removeAllGestureRecognizers();
+      if (swipeRecognizer == null) return;
       swipeRecognizer.gestureRecognizedEvent -= OnSwipeRecognized;
 			tapRecognizer.gestureRecognizedEvent -= OnTapRecognized;
 			pinchRecognizer.gestureRecognizedEvent -= OnPinchRecognized;

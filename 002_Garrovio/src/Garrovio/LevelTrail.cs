@@ -358,8 +358,8 @@ namespace Garrovio
                 offsetB = Vector3.Cross(delta, up).normalized * bezierWidth;
                 normal = rot * -Vector3.forward;
 
-                add_vert(++vertIndex, VectorUtils.ToLocal(p1 + offsetB, transform));
-                add_vert(++vertIndex, VectorUtils.ToLocal(p1 + offsetA, transform));
+                add_vert(++vertIndex, p1 + offsetB);
+                add_vert(++vertIndex, p1 + offsetA);
 
                 add_norm(++normalIndex, normal);
                 add_norm(++normalIndex, normal);

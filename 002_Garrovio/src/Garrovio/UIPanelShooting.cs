@@ -112,7 +112,7 @@ namespace Garrovio
 
 			float upper = slider.Target;
 			float lower = upper - slider.Threshold;
-			gestureResultPercentage = Mathf.Clamp01((upper - targetValue) / (upper - lower)) - 1f;
+			gestureResultPercentage = 1f - Mathf.Clamp01((upper - targetValue) / (upper - lower));
 		}
 
 		public void SetTarget(float target, float threshold)

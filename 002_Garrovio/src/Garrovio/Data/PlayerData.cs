@@ -595,10 +595,10 @@ namespace Garrovio.Data
 
                 Dictionary<string, object> rootData = (Dictionary<string, object>)MiniJSON.Json.Deserialize(decodedJson);
                 playerStats = CharacterData.From((Dictionary<string, object>)rootData[PLAYER_STATS_KEY]);
-                energy = new IntReactiveProperty(int.Parse(rootData[ENERGY_KEY].ToString()));
-                maxEnergy = new IntReactiveProperty(int.Parse(rootData[MAX_ENERGY_KEY].ToString()));
-                cash = new IntReactiveProperty(int.Parse(rootData[CASH_KEY].ToString()));
-                pearls = new IntReactiveProperty(int.Parse(rootData[PEARLS_KEY].ToString()));
+                energy.Value = int.Parse(rootData[ENERGY_KEY].ToString());
+                maxEnergy.Value = int.Parse(rootData[MAX_ENERGY_KEY].ToString());
+                cash.Value = int.Parse(rootData[CASH_KEY].ToString());
+                pearls.Value = int.Parse(rootData[PEARLS_KEY].ToString());
                 ballEquipped = (BallType)int.Parse(rootData[BALL_KEY].ToString());
                 playerID = int.Parse(rootData[PLAYER_ID_KEY].ToString());
             }
@@ -653,10 +653,10 @@ namespace Garrovio.Data
             playerStats.Shooting = 15;
             playerStats.Dunking = 15;
             playerStats.Defense = 15;
-            energy = new IntReactiveProperty(DEFAULT_MAX_ENERGY);
-            maxEnergy = new IntReactiveProperty(DEFAULT_MAX_ENERGY);
-            cash = new IntReactiveProperty(DEFAULT_CASH);
-            pearls = new IntReactiveProperty(DEFAULT_PEARLS);
+            energy.Value = DEFAULT_MAX_ENERGY;
+            maxEnergy.Value = DEFAULT_MAX_ENERGY;
+            cash.Value = DEFAULT_CASH;
+            pearls.Value = DEFAULT_PEARLS;
             ballEquipped = BallType.DEFAULT;
             playerID = DEFAULT_PLAYER_ID;
 

@@ -78,6 +78,7 @@ public class TransitionWindow : MonoBehaviour
 
     public void ClearQueue()
     {
+        StopAllCoroutines();
         foreach (var each in playQueue)
         {
             each.gameObject.SetActive(false);
@@ -85,6 +86,7 @@ public class TransitionWindow : MonoBehaviour
         }
 
         speedLines.gameObject.SetActive(false);
+        canvas.SetActive(false);
 
         playQueue.Clear();
     }

@@ -82,7 +82,7 @@ namespace Garrovio.Gameplay
             if (routine.IsRunning())
                 type = routine.Act(process);
 
-            if (type.Equals(RoutineType.Action) && !IsFailure())
+            if (type.Equals(RoutineType.Action) && !IsFailure() || !routine.IsRunning())
             {
                 return type;
             }

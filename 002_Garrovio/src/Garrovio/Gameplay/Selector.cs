@@ -42,7 +42,7 @@ namespace Garrovio.Gameplay
                 originalRoutines.Add(routine);
             }
 
-            this.routines.AddRange(originalRoutines);
+            this.routines.AddRange(routines);
         }
 
         public override void StartRoutine()
@@ -92,12 +92,12 @@ namespace Garrovio.Gameplay
             {
                 currentRoutine = routines.Random();
                 currentRoutine.StartRoutine();
-                routines.RemoveAt(0);
+                routines.Remove(currentRoutine);
             }
 
             type = currentRoutine.Act(process);
 
-            if (type.Equals(RoutineType.Action) && !currentRoutine.IsFailure())
+            if (type.Equals(RoutineType.Action) && !currentRoutine.IsFailure() || !IsRunning())
             {
                 return type;
             }

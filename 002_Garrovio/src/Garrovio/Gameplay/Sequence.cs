@@ -93,7 +93,7 @@ namespace Garrovio.Gameplay
 
             type = currentRoutine.Act(process);
 
-            if (type.Equals(RoutineType.Action))
+            if (type.Equals(RoutineType.Action) || !IsRunning())
             {
                 return type;
             }

@@ -156,7 +156,7 @@ namespace Garrovio.Kernel
 			Assertion.Assert (scenes.Length > 0);
 			for (int i = 0; i <= scenes.Length - 1; ++i) 
 			{
-				this.scenes.RemoveAt (0);
+				this.scenes.RemoveAll (s => s.Name == scenes[i]);
 				AsyncOperation operation = SceneManager.LoadSceneAsync(scenes[i], LoadSceneMode.Additive);
 
 				while (!operation.isDone) 

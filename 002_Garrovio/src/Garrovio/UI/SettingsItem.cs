@@ -77,6 +77,7 @@ namespace Garrovio.UI
                 });
 
             checkBox.OnValueChangedAsObservable()
+                .Skip(1)
                 .Subscribe(toggled =>
                 {
                     Debug.LogFormat("SettingsItem::CheckBox Type:{0} Value:{1}\n",

@@ -20,7 +20,8 @@ namespace UnityEngine.UI.Extensions
 	{
 		Transform screensContainer;
 		/// <summary>
-		/// Compared with fastSwipeTarget when a drag ends, and reset at each drag start.
+		/// Frames since the drag started: counted in Update, reset at each drag start, and compared
+		/// with fastSwipeTarget when a drag ends.
 		/// </summary>
 		int fastSwipeCounter = 0; 
 		int startingScreen = 1;
@@ -138,6 +139,8 @@ namespace UnityEngine.UI.Extensions
 
         void Update ()
 		{
+            fastSwipeCounter++;
+
             // Values are read on the first frame, after layout has given the rects their sizes.
             if (container == null)
             {
