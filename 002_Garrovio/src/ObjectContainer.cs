@@ -33,12 +33,12 @@ public class ObjectContainer : MonoBehaviour {
 		yield return operation;
 
 		yield return new WaitForEndOfFrame ();
-		SceneManager.UnloadScene (sceneName);
 
 		// Change parents
 		foreach (var pair in map) {
 			pair.Value.transform.SetParent (transform);
 		}
+		SceneManager.UnloadScene (sceneName);
 		yield return new WaitForEndOfFrame ();
 		deferred.Resolve ();
 	}

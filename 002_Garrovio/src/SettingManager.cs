@@ -40,11 +40,11 @@ public class SettingManager : MonoBehaviour {
         S88Signals.ON_FACEBOOK_LOGIN_SUCCESSFUL.AddListener(LoginSuccess);
 
         // init events
-        ResolvedSessionData().ToggleBGM.TakeUntilDisable(this).Subscribe(EnableBGM);
-        ResolvedSessionData().ToggleSFX.TakeUntilDisable(this).Subscribe(EnableSFX);
-        ResolvedSessionData().ToggleAlarm.TakeUntilDisable(this).Subscribe(EnableAlert);
+        ResolvedSessionData().ToggleBGM.TakeUntilDestroy(this).Subscribe(EnableBGM);
+        ResolvedSessionData().ToggleSFX.TakeUntilDestroy(this).Subscribe(EnableSFX);
+        ResolvedSessionData().ToggleAlarm.TakeUntilDestroy(this).Subscribe(EnableAlert);
 
-        ResolvedSessionData().ToggleFacebook.TakeUntilDisable(this).Subscribe(IsConnected);
+        ResolvedSessionData().ToggleFacebook.TakeUntilDestroy(this).Subscribe(IsConnected);
     }
 
     void OnDestroy()

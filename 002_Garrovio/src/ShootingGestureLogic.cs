@@ -19,14 +19,14 @@ public class ShootingGestureLogic : MonoBehaviour
         StopGestureTracking();
 
     }
-    private void FixedUpdate()
+    private void Update()
     {            
      
         if (startInput)
         {
             if (getInput)
             {
-                shotTimer += 1 * Time.fixedDeltaTime;
+                shotTimer += 1 * Time.deltaTime;
                 if (shotTimer > 1)
                 {
                     getInput = false;

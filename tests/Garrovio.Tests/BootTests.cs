@@ -59,6 +59,13 @@ namespace Garrovio.Tests
                 game.Boot();
                 Assert.Equal(Math.Min(6, before + 2), Factory.Get<PlayerData>().Energy.Value);
             }
+
+            // full for two hours, then one spent: the half hour counts from when it was spent
+            PlayerPrefs.SetString(TopBarRoot.KEY_ENERGY_EPOCH, (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 120 * 60).ToString());
+            game.Run("wait 2");
+            Factory.Get<PlayerData>().DeductEnergy(1);
+            game.Run("wait 2");
+            Assert.Equal(5, Factory.Get<PlayerData>().Energy.Value);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Common.Utils;
@@ -58,6 +59,28 @@ namespace Garrovio.Tests
                 Assert.Equal(1, server.PlayerCount);
                 Assert.Contains("Status [text \"In Use\"]", game.Screen.Substring(game.Screen.IndexOf("Bolang Kalye")));
                 Assert.DoesNotContain("Exception", game.Log.ToString());
+            }
+        }
+
+        [Fact]
+        public void AFailedPostGoesBackToIdleAndAPlayerTheServerLostRegistersAgain()
+        {
+            Game game;
+            using (Server server = Start("1.0"))
+            {
+                game = new Game(server: server.Address).Run("wait 12");
+            }
+            game.Run("click Shop", "wait 1", "click Buy#2", "wait 1", "click Confirm", "wait 3");
+            Assert.Contains("ERROR", game.Log.ToString());
+            Assert.EndsWith("apiFSM::Idle State", game.Log.ToString().Split('\n').Last(l => l.Contains("apiFSM")));
+
+            game.Session.Quit();
+            using (Server server = Start("1.0"))
+            {
+                game = new Game(game.Data, server.Address).Run("wait 12");
+                Assert.Contains("apiFSM::Idle State", game.Log.ToString());
+                Assert.Equal(1, server.PlayerCount);
+                Assert.Equal(Factory.Get<PlayerData>().Cash.Value, server.Find(Factory.Get<PlayerData>().PlayerID).Game["cash"]);
             }
         }
 

@@ -546,6 +546,7 @@ namespace Garneto
                             if (result.error != null)
                             {
                                 Debug.LogError(string.Format("Error: {0}", result.error));
+                                fsm.SendEvent(CONTINUE);
                             }
                             else
                             {
@@ -753,6 +754,7 @@ namespace Garneto
                             if (result.error != null)
                             {
                                 Debug.LogError("Player Not Found: Ignore Log, Need to Login");
+                                fsm.SendEvent(UPDATE);
                             }
                             else
                             {
@@ -1033,6 +1035,7 @@ namespace Garneto
                         if(result.error != null)
                         {
                             Debug.Log("Error, Error information: " + result.error);
+                            fsm.SendEvent(CONTINUE);
                         }
                         else
                         {
@@ -1064,6 +1067,8 @@ namespace Garneto
                         if (result.error != null)
                         {
                             Debug.Log("Error, Error information: " + result.error);
+                            Factory.Get<PlayerData>().LoadServerLevelProgress(null);
+                            fsm.SendEvent(CONTINUE);
                         }
                         else
                         {
@@ -1213,6 +1218,8 @@ namespace Garneto
                         if (result.error != null)
                         {
                             Debug.LogWarning("Error: " + result.error);
+                            offlineMode = true;
+                            RegisterOffline();
                         }
                         else
                         {
@@ -1228,14 +1235,14 @@ namespace Garneto
                                         File.Delete(Factory.Get<UserDataHandler>().getOfflinePath);
                                     }
                                 }
-
-                                var retrieveData = Json.Deserialize(request.text) as Dictionary<string, object>;
-                                var data = (Dictionary<string, object>)retrieveData[DATA_KEY];
-
-                                var id = int.Parse((data[PLAYER_ID_KEY]).ToString());
-                                Factory.Get<PlayerData>().SetPlayerID(id);
-                                fsm.SendEvent(UPDATE);
                             }
+
+                            var retrieveData = Json.Deserialize(request.text) as Dictionary<string, object>;
+                            var data = (Dictionary<string, object>)retrieveData[DATA_KEY];
+
+                            var id = int.Parse((data[PLAYER_ID_KEY]).ToString());
+                            Factory.Get<PlayerData>().SetPlayerID(id);
+                            fsm.SendEvent(UPDATE);
                         }
                     }
                    ));
@@ -1275,6 +1282,7 @@ namespace Garneto
                             if (result.error != null)
                             {
                                 Debug.LogError(string.Format("Error: {0}", result.error));
+                                fsm.SendEvent(CONTINUE);
                             }
                             else
                             {
@@ -1349,6 +1357,7 @@ namespace Garneto
                            if (result.error != null)
                            {
                                Debug.LogError("Error!, Information: " + result.error);
+                               fsm.SendEvent(idleDone ? FINISHED : CONTINUE);
                            }
                            else
                            {
@@ -1449,6 +1458,7 @@ namespace Garneto
                             if(result.error != null)
                             {
                                 Debug.Log("ERROR");
+                                fsm.SendEvent(FINISHED);
                             }
                             else
                             {

@@ -119,7 +119,7 @@ namespace Garneto
                     {
                         long remainder = elapsedSeconds % ENERGY_REGEN_RATE;
                         long totalEnergyRestored = (elapsedSeconds - remainder) / ENERGY_REGEN_RATE;
-                        timeKeeper.SaveEpoch(epoch);
+                        timeKeeper.SaveEpoch(epoch - remainder);
                         ResolvedPlayerData().AddEnergy((int)totalEnergyRestored);
 
                         if (Factory.Get<BarangayDataHandler>().getIdle == true)
@@ -131,6 +131,7 @@ namespace Garneto
                 else
                 {
                     delta = 0;
+                    timeKeeper.SaveEpoch(timeKeeper.GetEpoch());
                     this.timer.enabled = false;
                     energyButton.interactable = false;
                 }

@@ -109,7 +109,7 @@ namespace Garrovio {
 
     public BlockingLevelData RandomPattern(Difficulty difficulty) {
       List<BlockingLevelData> patterns = Pool.FindAll(p => p.Loaded && p.Difficulty.Equals(difficulty));
-      return patterns.Random();
+      return patterns.Count > 0 ? patterns.Random() : RandomPattern();
     }
 
     public void SetCurrentPattern(BlockingLevelData currentPattern) {

@@ -117,7 +117,7 @@ namespace Garrovio {
 
     public DunkingGestureDataSF GetRandomDunkingPattern(Difficulty difficulty) {
       List<DunkingGestureDataSF> levels = Pool.FindAll(p => p.Difficulty.Equals(difficulty));
-      return levels.Random();
+      return levels.Count > 0 ? levels.Random() : GetRandomDunkingPattern();
     }
 
     public DunkingGestureDataSF GetAndSetRandomDunkingPattern() {

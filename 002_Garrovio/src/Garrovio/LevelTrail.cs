@@ -89,7 +89,7 @@ namespace Garrovio
             float currLength = 0f;
 
             Vector3 initialPos = Bezier.GetPointAtDistance(0);
-            Vector3 lastPoint = Bezier.GetPointAtDistance(1);
+            Vector3 lastPoint = Bezier.GetPointAtDistance(t);
 
             Func<Vector3, Vector3, bool> hasEnded = (a, b) => Vector3.SqrMagnitude(a - b) < 0.0001;
 
@@ -270,7 +270,7 @@ namespace Garrovio
             float currLength = 0f;
 
             Vector3 initialPos = Bezier.GetPointAtDistance(0);
-            Vector3 lastPoint = Bezier.GetPointAtDistance(1);
+            Vector3 lastPoint = VectorUtils.ToLocal(Bezier.GetPointAtDistance(t), transform);
 
             Func<Vector3, Vector3, bool> hasEnded = (a, b) => Vector3.SqrMagnitude(a - b) < 0.0001;
             var anks = Bezier.GetAnchorPoints();
@@ -383,6 +383,10 @@ namespace Garrovio
                     break;
                 }
             }
+
+            vertices.RemoveRange(vertIndex + 1, vertices.Count - vertIndex - 1);
+            normals.RemoveRange(normalIndex + 1, normals.Count - normalIndex - 1);
+            triangles.RemoveRange(triangleIndex + 1, triangles.Count - triangleIndex - 1);
 
             // create mesh
             if (mesh == null)

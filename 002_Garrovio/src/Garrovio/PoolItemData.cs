@@ -21,7 +21,7 @@ namespace Garrovio
         public Dictionary<string, object> ToDictionary()
         {
             Dictionary<string, object> dict = new Dictionary<string, object>();
-            dict.Add(ITEMS, Items);
+            dict.Add(ITEMS, Items.ConvertAll(i => i.ToDictionary()));
             return dict;
         }
 

@@ -37,6 +37,7 @@ namespace Garrovio
         private static bool canShowAds = true;
         private static bool adPressed = false;
         private static int adsCap = 3;
+        private static DateTime adsDay = DateTime.Today;
 
         private EpochTimeHelper timeKeeper;
         private uint oneStar;
@@ -65,12 +66,10 @@ namespace Garrovio
                 HideWindow();
             }
 
-            if( (DateTime.Now.Hour == 0 && 
-                DateTime.Now.Minute == 0 && 
-                DateTime.Now.Second == 0 && 
-                DateTime.Now.Millisecond == 0) ||
+            if( DateTime.Today != adsDay ||
                 Input.GetKeyDown(KeyCode.A))
             {
+                adsDay = DateTime.Today;
                 adsPlayed = 0;
                 PlayerPrefs.SetInt(KEY_ADS_PLAYED_SECOND_WIND, adsPlayed);
                 TogglePlayAdsButton();

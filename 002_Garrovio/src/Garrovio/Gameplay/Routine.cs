@@ -56,6 +56,7 @@ namespace Garrovio.Gameplay
 
         protected void TriggerCommand(OnProcessRoutine process, GameCommand command)
         {
+            process = process ?? this.process;
             if (process != null)
             {
                 process(command);

@@ -98,9 +98,9 @@ namespace Garrovio.UI {
 						var remainder = time % ENERGY_REGEN_RATE;
 						var quotient = ( time - remainder ) / ENERGY_REGEN_RATE;
 
-						timeKeeper.SaveEpoch(epoch);
+						timeKeeper.SaveEpoch(epoch - remainder);
 
-						ResolvedPlayerData().Energy.Value += ( int ) quotient;
+						ResolvedPlayerData().AddEnergy(( int ) quotient);
 
 					}
 

@@ -82,7 +82,7 @@ namespace Garrovio.UI {
 
 			var p0 = targets[0].transform.position;
 			var p1 = targets[1].transform.position;
-			trail.transform.rotation = Quaternion.LookRotation(p0, p1);
+			trail.transform.rotation = Quaternion.LookRotation(Vector3.forward, p1 - p0);
 			trail.transform.position = p0 + (p1 - p0) * range;
 			trail.transform.localScale = new Vector3(1f, 1f, 1);
 			distance = Vector3.Distance(p0, p1);
