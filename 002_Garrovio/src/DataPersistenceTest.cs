@@ -62,7 +62,7 @@ public class TestFormattedClass : IFormatter
         Name = data.Name;
         PropertyIntA = data.PropertyIntA;
         PropertyIntB = data.PropertyIntB;
-        Objects.AddRange(data.Objects);
+        Objects = new List<TestFormattedObject>(data.Objects);
     }
 }
 

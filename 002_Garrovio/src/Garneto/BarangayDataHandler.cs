@@ -1621,7 +1621,7 @@ namespace Garneto
         {
             if (File.Exists(SHOP_DATA_PATH))
             {
-                var jsonString = File.OpenText(SHOP_DATA_PATH).ReadToEnd();
+                var jsonString = File.ReadAllText(SHOP_DATA_PATH);
                 var retrieveDecryptedString = Garrovio.Formatter.DecryptData(jsonString);
 
                 var localDataDict = Json.Deserialize(retrieveDecryptedString) as Dictionary<string, object>;

@@ -267,9 +267,9 @@ namespace Garneto
             int currentEnergy = Mathf.Clamp(val, 0, UI_MAX_ENERGY);
             bars.ForEach(b => { b.gameObject.SetActive(false); });
 
-            for (int i = 0; i < UI_MAX_ENERGY; ++i)
+            for (int i = 0; i < bars.Count; ++i)
             {
-                if (i < val && val > 0)
+                if (i < currentEnergy)
                 {
                     bars[i].gameObject.SetActive(true);
                 }

@@ -115,6 +115,7 @@ public class DataEditor : S88Scene
         && isShootingTutorialDone
         && isBlockingTutorialDone
         && isDunkingTutorialDone
+        && isOneVOneTutorialDone
         )
     {
      TutorialBase.UpdateTutorialStatus("MainMenuTutorial", TutorialStatus.Complete);

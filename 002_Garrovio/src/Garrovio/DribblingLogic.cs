@@ -360,6 +360,7 @@ public class DribblingLogic : GameplayLogic, IGameplayLogic
         };
 
         nodes.Clear();
+        bonusNodes.Clear();
         initializeNodeRow( 0 );
         initializeNodeRow( 1 );
         initializeNodeRow( 2 );
@@ -401,6 +402,7 @@ public class DribblingLogic : GameplayLogic, IGameplayLogic
         };
         
         nodes.Clear();
+        bonusNodes.Clear();
         initializeNodeRow( 0 );
         initializeNodeRow( 1 );
         initializeNodeRow( 2 );

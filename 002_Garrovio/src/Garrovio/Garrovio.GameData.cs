@@ -383,7 +383,7 @@ namespace Garrovio
         
         public DribblingLevelData Clone() {
             
-            var copy = new DribblingLevelData(Name, Difficulty, RowNodes.ToArray(), RowDurations.ToArray(), NodeDelays.ToArray(), NodeDurations.ToArray());
+            var copy = new DribblingLevelData(Name, Difficulty, RowNodes.ToArray(), RowDurations.ToArray(), NodeDelays.Select(d => (float[])d.Clone()).ToArray(), NodeDurations.Select(d => (float[])d.Clone()).ToArray());
             return copy;
             
         }

@@ -117,6 +117,7 @@ namespace Garrovio {
     {
       QuerySystem.RemoveResolver("GestureShapes");
       GameSignals.OnUpdateGestureRecognition.RemoveListener(OnUpdateGestureFlag);
+      GameSignals.OnSetGestureToCheck.RemoveListener(OnSetGestureToCheck);
       GameSignals.OnShowExplossion.RemoveListener(OnShowExplossion);
     }
 

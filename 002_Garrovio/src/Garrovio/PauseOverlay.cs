@@ -21,6 +21,10 @@ namespace Garrovio {
 
 		public override void ShowWindow(OnClickedHandler handler) {
 
+			if (this.gameObject.activeSelf) {
+				return;
+			}
+
             base.ShowWindow(handler);
 
 			Factory.Get<Data.SessionData>().UpdatePopUp(Popup.QuitWindow);

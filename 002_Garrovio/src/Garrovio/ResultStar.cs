@@ -31,6 +31,7 @@ namespace Garrovio
 
         public void UpdateProgress()
         {
+            foreach (Image each in shine) { each.enabled = false; }
             switch(status)
             {
                 case Status.Invalid:

@@ -128,13 +128,10 @@ namespace Garrovio
 
 		public void ShowOverlayRoot(bool show)
 		{
-			if(show)
+			uiPanels.ForEach(p =>
 			{
-				uiPanels.ForEach(p =>
-				{
-					if (p.Type.Equals(PanelType.Overlay)) p.Panel.SetActive(show);
-				});
-			}
+				if (p.Type.Equals(PanelType.Overlay)) p.Panel.SetActive(show);
+			});
 		}
 
 		public void ShowActionTimerSlider(bool isActive = true)

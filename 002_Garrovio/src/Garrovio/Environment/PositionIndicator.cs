@@ -107,7 +107,7 @@ namespace Garrovio.Environment
 					
 					fill.fillAmount = 1;
 					currentRotationValue.z = -360;
-					whiteMarker.eulerAngles = currentRotationValue;
+					whiteMarker.localEulerAngles = currentRotationValue;
 					
 					currentColor.g = 0;
 					fill.color = currentColor;

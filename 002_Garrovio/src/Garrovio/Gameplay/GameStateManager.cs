@@ -207,7 +207,10 @@ namespace Garrovio.Gameplay
             {
                 case GameState.DRIBBLING_PHASE:
                     {
-                        ProcessDribblingCommand(command);
+                        if (commandFilters[GamePhase.DRIBBLING].Contains(command.Type))
+                        {
+                            ProcessDribblingCommand(command);
+                        }
                         break;
                     }
                 case GameState.SHOOTING_PHASE:

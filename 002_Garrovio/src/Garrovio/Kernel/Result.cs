@@ -98,6 +98,7 @@ namespace Garrovio.Kernel
 
 					canShowAd = false;
 					SaveCanShowAd();
+					timeKeeper.SaveEpoch(timeKeeper.GetEpoch());
 				}
 
 				S88Signals.ON_EXIT_RESULT.Dispatch();
@@ -142,6 +143,7 @@ namespace Garrovio.Kernel
 
 					canShowAd = false;
 					SaveCanShowAd();
+					timeKeeper.SaveEpoch(timeKeeper.GetEpoch());
 				}
 
 				S88Signals.ON_EXIT_RESULT.Dispatch();

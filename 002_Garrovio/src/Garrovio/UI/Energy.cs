@@ -136,8 +136,8 @@ namespace Garrovio.UI {
 
 
 			bars.ForEach(b => b.gameObject.SetActive(false));
-            for (int i = 0; i < UI_MAX_ENERGY; i += 1) {
-				if ( i < val && val > 0 ) {
+            for (int i = 0; i < bars.Count; i += 1) {
+				if ( i < clampedVal ) {
 					bars[i].gameObject.SetActive(true);
                 }
             }

@@ -78,6 +78,7 @@ namespace Garrovio.UI
 
             checkBox.OnValueChangedAsObservable()
                 .Skip(1)
+                .TakeUntilDisable(this)
                 .Subscribe(toggled =>
                 {
                     Debug.LogFormat("SettingsItem::CheckBox Type:{0} Value:{1}\n",
@@ -100,6 +101,7 @@ namespace Garrovio.UI
                 });
 
             button.OnClickAsObservable()
+                .TakeUntilDisable(this)
                 .Subscribe(unit =>
                 {
                     Debug.LogFormat("SettingsItem::Button Clicked Type:{0}\n",
