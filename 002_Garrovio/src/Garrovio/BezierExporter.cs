@@ -150,6 +150,7 @@ namespace Garrovio {
             bezierData.Clear();
             bezierData = (Dictionary<string,object>)Json.Deserialize(bezierJsonData);
             var resolution = int.Parse(bezierData[RESOLUTION].ToString());
+            curve.resolution = resolution;
             var points = (List<object>)bezierData[POINTS];
             Vector3 pos1 = Vector3.zero;
             Vector3 pos2 = Vector3.zero;

@@ -40,7 +40,7 @@ namespace Garrovio
             {
                 sw.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?>");
                 sw.WriteLine("<Level Name = \"{0}\" Type = \"{1}\" EnemyType = \"{2}\" Phase = \"{3}\">",
-                            levelData.Name,
+                            System.Security.SecurityElement.Escape(levelData.Name),
                             levelData.Type.ToString(),
                             levelData.EnemyType.ToString(),
                             levelData.Phase.ToString()
@@ -48,10 +48,10 @@ namespace Garrovio
                 
                 sw.WriteLine("\t<LevelData>");
                 foreach(string environment in levelData.Environments)
-                    sw.WriteLine("\t\t<Environment Name = \"{0}\" />", environment);
+                    sw.WriteLine("\t\t<Environment Name = \"{0}\" />", System.Security.SecurityElement.Escape(environment));
                 
                 foreach(string control in levelData.Controls)
-                    sw.WriteLine("\t\t<Control Name = \"{0}\" />", control);
+                    sw.WriteLine("\t\t<Control Name = \"{0}\" />", System.Security.SecurityElement.Escape(control));
                 
                 sw.WriteLine("\t</LevelData>");
 
@@ -212,7 +212,7 @@ namespace Garrovio
                 
                 levelData.Pool.Items.ForEach(p =>
                     sw.WriteLine("\t\t<PoolItem PoolName = \"{0}\" PoolType = \"{1}\" PoolDifficulty = \"{2}\" />",
-                                p.Name, p.Type.ToString(), p.Difficulty.ToString())
+                                System.Security.SecurityElement.Escape(p.Name), p.Type.ToString(), p.Difficulty.ToString())
                     );
                 
                 sw.WriteLine("\t</Pool>");

@@ -50,7 +50,7 @@ namespace Garrovio.UI
             // Toggle on ball background as necessary
             for (int i = 0; i < balls.Count; ++i)
             {
-                if (i < ballCount)
+                if (i < maxBalls)
                 {
                     balls[i].Enable();
                 }
