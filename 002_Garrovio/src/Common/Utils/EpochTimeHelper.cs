@@ -1,7 +1,8 @@
 // The studio framework's EpochTimeHelper, written from its callers (energy refill in TopBarRoot and
 // UI/Energy, ad cooldowns in SecondWindOverlay and Result): a reference time in Unix seconds kept in
 // PlayerPrefs under a key. Callers read GetEpoch() (now) and GetSecondsHavePassed() (now minus the
-// reference), and once a period has passed they SaveEpoch() the "now" they read to restart it.
+// reference), and once a period has passed they SaveEpoch() to restart it (the energy refill keeps the part of
+// a period already counted, and restarts it while the energy is full).
 using System;
 using UnityEngine;
 
