@@ -53,6 +53,8 @@ namespace Garneto
         PlayerData playerData;
 
         private EpochTimeHelper timeKeeper;
+        // Seen full on the last tick: the refill clock restarts when the energy drops below the maximum.
+        private bool energyFull;
         [SerializeField] UniRx.BoolReactiveProperty showIcon = new UniRx.BoolReactiveProperty(true);
         [SerializeField] UniRx.BoolReactiveProperty showButton = new UniRx.BoolReactiveProperty(true);
 
@@ -112,6 +114,11 @@ namespace Garneto
                     energyButton.interactable = true;
                     this.timer.enabled = true;
                     long epoch = timeKeeper.GetEpoch();
+                    if (energyFull)
+                    {
+                        energyFull = false;
+                        timeKeeper.SaveEpoch(epoch);
+                    }
                     long elapsedSeconds = timeKeeper.GetSecondsHavePassed();
 
                     this.timer.text = string.Format("{0}:{1}", (ENERGY_REGEN_RATE - elapsedSeconds) / SEC_IN_MIN, ((ENERGY_REGEN_RATE - elapsedSeconds) % SEC_IN_MIN));
@@ -131,7 +138,7 @@ namespace Garneto
                 else
                 {
                     delta = 0;
-                    timeKeeper.SaveEpoch(timeKeeper.GetEpoch());
+                    energyFull = true;
                     this.timer.enabled = false;
                     energyButton.interactable = false;
                 }

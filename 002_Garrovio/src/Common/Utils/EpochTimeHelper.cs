@@ -2,7 +2,7 @@
 // UI/Energy, ad cooldowns in SecondWindOverlay and Result): a reference time in Unix seconds kept in
 // PlayerPrefs under a key. Callers read GetEpoch() (now) and GetSecondsHavePassed() (now minus the
 // reference), and once a period has passed they SaveEpoch() to restart it (the energy refill keeps the part of
-// a period already counted, and restarts it while the energy is full).
+// a period already counted, and restarts it when the energy drops from full).
 using System;
 using UnityEngine;
 
