@@ -20,9 +20,9 @@ public partial class HitDustCLoudSmallMod : MonoBehaviour
 		
 		// Calculate scale and offset
 		var size = new Vector2(1.0f / uvAnimationTileX, 1.0f / uvAnimationTileY);
-		var split = index % uvAnimationTileX;
-		var v = index / uvAnimationTileX;
-		var offset = new Vector2(split * size.x, 1.0f - size.y - v * size.y);
+		var uIndex = index % uvAnimationTileX;
+		var vIndex = index / uvAnimationTileX;
+		var offset = new Vector2(uIndex * size.x, 1.0f - size.y - vIndex * size.y);
 		
 		
 		// Assign them
