@@ -13,8 +13,7 @@ using uPromise;
 using MiniJSON;
 using Garrovio;
 using FSMState = Common.Fsm.FsmState;
-using StatsData = Garrovio.CharacterData;
-using DataLink = Garrovio.Data.SessionData;
+using Garrovio.Data;
 using PlayerData = Garrovio.Data.PlayerData;
 
 namespace Garneto
@@ -571,7 +570,7 @@ namespace Garneto
             }
             else
             {
-                Factory.Get<DataLink>().UpdatePopUp(Popup.Invalid);
+                Factory.Get<SessionData>().UpdatePopUp(Popup.Invalid);
 
                 SystemRoot sys = S88Scene.GetScene<SystemRoot>(EScene.System);
                 var loadPopCollection = sys.LoadAdditivePromise<PopUpCollectionRoot>(EScene.PopUpCollection);
@@ -616,7 +615,7 @@ namespace Garneto
                            }
                            else
                            {
-                               Factory.Get<DataLink>().UpdatePopUp(Popup.Invalid);
+                               Factory.Get<SessionData>().UpdatePopUp(Popup.Invalid);
 
                                SystemRoot sys = S88Scene.GetScene<SystemRoot>(EScene.System);
                                var loadPopCollection = sys.LoadAdditivePromise<PopUpCollectionRoot>(EScene.PopUpCollection);
@@ -1294,9 +1293,9 @@ namespace Garneto
                                     var id = int.Parse((data[PLAYER_ID_KEY]).ToString());
                                     Factory.Get<PlayerData>().SetPlayerID(id);
 
-                                    if(Factory.Get<DataLink>().getUserLogin == false)
+                                    if(Factory.Get<SessionData>().getUserLogin == false)
                                     {
-                                        Factory.Get<DataLink>().SetUserLoginStatus(true);
+                                        Factory.Get<SessionData>().SetUserLoginStatus(true);
                                         fsm.SendEvent(CONTINUE);
                                     }
                                 }
@@ -1319,9 +1318,9 @@ namespace Garneto
             }
                 else
                 {
-                if(Factory.Get<DataLink>().getUserLogin == false)
+                if(Factory.Get<SessionData>().getUserLogin == false)
                 {
-                    Factory.Get<DataLink>().SetUserLoginStatus(true);
+                    Factory.Get<SessionData>().SetUserLoginStatus(true);
                     fsm.SendEvent(CONTINUE);
                 }
             }
@@ -1391,7 +1390,7 @@ namespace Garneto
         {
             LevelProgressionData levelProgress = null;
 
-            string currentLevelName = Factory.Get<DataLink>().CurrentLevel;
+            string currentLevelName = Factory.Get<SessionData>().CurrentLevel;
 
             currentLevelName = !string.IsNullOrEmpty(currentLevelName) ? currentLevelName : "level001";
 
@@ -1846,7 +1845,7 @@ namespace Garneto
         {
             if (HasConnection == false && isShown == false)
             {
-                Factory.Get<DataLink>().UpdatePopUp(Popup.Invalid);
+                Factory.Get<SessionData>().UpdatePopUp(Popup.Invalid);
                 
                 SystemRoot sys = S88Scene.GetScene<SystemRoot>(EScene.System);
                 var loadPopCollection = sys.LoadAdditivePromise<PopUpCollectionRoot>(EScene.PopUpCollection);
@@ -1867,7 +1866,7 @@ namespace Garneto
             {
                 Dictionary<string, object> dict = new Dictionary<string, object>();
 
-                StatsData stats;
+                CharacterData stats;
 
                 stats.Dribbling = int.Parse(p_data[PLAYER_DRIBBLING_KEY].ToString());
                 stats.Shooting = int.Parse(p_data[PLAYER_SHOOTING_KEY].ToString());
@@ -1905,9 +1904,9 @@ namespace Garneto
         {
             ResolvedPlayerData().ResetPlayerData();
             ResolvedUserData().ResetData();
-            DataLink link = Factory.Get<DataLink>();
-            link.SetUserLoginStatus(false);
-            link.ResetSessionData();
+            SessionData sessionData = Factory.Get<SessionData>();
+            sessionData.SetUserLoginStatus(false);
+            sessionData.ResetSessionData();
             ClearDictionary();
 
             myStatus = StatusUpdate.Normal;
