@@ -1403,12 +1403,12 @@ namespace Garneto
 
                 levelProgress = Factory.Get<PlayerData>().GetProgressionData(currentLevelName);
 
-                var levelCount = levelDataDict[currentLevelName];
+                var levelData = levelDataDict[currentLevelName];
 
                 string url = string.Format(POST_UPDATE_LEVEL_PROGRESS, API_URL, API_KEY, API_KEY_VALUE, PLAYER_ID_KEY, ResolvedPlayerData().PlayerID);
                 url += string.Format("&{0}={1}", STATUS_KEY, levelProgress.starsAcquired.ToString());
                 url += string.Format("&{0}={1}", USER_AUTH_TOKEN, ResolvedUserData().getAuthToken);
-                url += string.Format("&{0}={1}", LEVEL_ID_KEY, levelCount.levelID);
+                url += string.Format("&{0}={1}", LEVEL_ID_KEY, levelData.levelID);
                 url += string.Format("&{0}={1}", FIRST_PLAY_KEY, (levelProgress.totalMatch != 0) ? false : true);
                 url += string.Format("&{0}={1}", TOTAL_WIN_KEY, levelProgress.totalWin);
                 url += string.Format("&{0}={1}", TOTAL_LOSS_KEY, levelProgress.totalLoss);
