@@ -1592,9 +1592,7 @@ namespace Garneto
             if (Resources.Load<TextAsset>(RESOURCE_DEFAULT) != false)
             {
                 var defaultJsonString = Resources.Load<TextAsset>(RESOURCE_DEFAULT).text;
-                var defaultDataDict = Json.Deserialize(defaultJsonString) as Dictionary<string, object>;
-
-                return defaultDataDict;
+                return Json.Deserialize(defaultJsonString) as Dictionary<string, object>;
 
             }
 
@@ -1623,18 +1621,14 @@ namespace Garneto
                 var jsonString = File.ReadAllText(SHOP_DATA_PATH);
                 var retrieveDecryptedString = Garrovio.Formatter.DecryptData(jsonString);
 
-                var localDataDict = Json.Deserialize(retrieveDecryptedString) as Dictionary<string, object>;
-
-                return localDataDict;
+                return Json.Deserialize(retrieveDecryptedString) as Dictionary<string, object>;
             }
             else
             {
                 if(Resources.Load<TextAsset>(RESOURCE_DEFAULT_INVENTORY) != null)
                 {
                     var defaultJsonString = Resources.Load<TextAsset>(RESOURCE_DEFAULT_INVENTORY).text;
-                    var defaultDataDict = Json.Deserialize(defaultJsonString) as Dictionary<string, object>;
-
-                    return defaultDataDict;
+                    return Json.Deserialize(defaultJsonString) as Dictionary<string, object>;
                 }
             }
 
@@ -1757,9 +1751,7 @@ namespace Garneto
             if(Resources.Load<TextAsset>(RESOURCE_DEFAULT_LEVELDATA) !=  null)
             {
                 var defaultJsonString = Resources.Load<TextAsset>(RESOURCE_DEFAULT_LEVELDATA).text;
-                var defaultDataDict = Json.Deserialize(defaultJsonString) as Dictionary<string, object>;
-
-                return defaultDataDict;
+                return Json.Deserialize(defaultJsonString) as Dictionary<string, object>;
             }
 
             return null;
