@@ -84,7 +84,7 @@ namespace Garrovio.Data
 
         void OnEnable()
         {
-            Factory.Register(this as PlayerData);
+            Factory.Register(this);
             S88Signals.ON_STORE_ITEM_PURCHASE_SUCCESSFUL.AddListener(UpdateGemsCoins);
         }
 
