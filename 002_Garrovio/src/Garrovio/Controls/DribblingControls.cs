@@ -92,12 +92,9 @@ namespace Garrovio.Controls
 
 		private void OnTapGestuerHandler (ISignalParameters parameters)
 		{
-			GameplayLogic logic = gameLogic;
-
-			if(logic.IsPaused ())
+			if(gameLogic.IsPaused ())
 			{
-				ColorNames yellow = ColorNames.yellow;
-				string msg = yellow.LogHeader ("[WARNING]");
+				string msg = ColorNames.yellow.LogHeader ("[WARNING]");
 				Debug.LogFormat ("{0} DribblingControls::OnTapGestureHandler Tap is blocked because the game is currently paused!\n", msg);
 
 				return;
@@ -118,8 +115,7 @@ namespace Garrovio.Controls
 
 		private void OnButtonClicked(ISignalParameters parameters)
 		{
-			ButtonType btn = (ButtonType) parameters.GetParameter ("ButtonType");
-			var type = btn;
+			ButtonType type = (ButtonType) parameters.GetParameter ("ButtonType");
 
 			switch (type) 
 			{
