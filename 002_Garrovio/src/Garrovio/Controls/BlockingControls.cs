@@ -68,7 +68,6 @@ namespace Garrovio.Controls
 
 		private void OnSwipeRecognized(Common.Signal.ISignalParameters parameters)
 		{
-			BlockingLogic logic = (BlockingLogic) gameLogic;
 			TKSwipeDirection dir = (TKSwipeDirection) parameters.GetParameter ("SwipeDirection");
 			float accuracy = (float) parameters.GetParameter ("SwipeAccuracy");
 
