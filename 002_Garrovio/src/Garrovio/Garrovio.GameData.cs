@@ -332,8 +332,7 @@ namespace Garrovio
                 }
             });
             
-            var data = new DribblingLevelData(name, difficulty, nodeList.ToArray(), rowDurations.ToArray(), startList.ToArray(), endList.ToArray());
-            return data;
+            return new DribblingLevelData(name, difficulty, nodeList.ToArray(), rowDurations.ToArray(), startList.ToArray(), endList.ToArray());
             
         }
         
@@ -383,8 +382,7 @@ namespace Garrovio
         
         public DribblingLevelData Clone() {
             
-            var copy = new DribblingLevelData(Name, Difficulty, RowNodes.ToArray(), RowDurations.ToArray(), NodeDelays.Select(d => (float[])d.Clone()).ToArray(), NodeDurations.Select(d => (float[])d.Clone()).ToArray());
-            return copy;
+            return new DribblingLevelData(Name, Difficulty, RowNodes.ToArray(), RowDurations.ToArray(), NodeDelays.Select(d => (float[])d.Clone()).ToArray(), NodeDurations.Select(d => (float[])d.Clone()).ToArray());
             
         }
         
