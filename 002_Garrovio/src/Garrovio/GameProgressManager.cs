@@ -219,7 +219,7 @@ namespace Garrovio {
       int star3 = level.Star3Requirement;
 
       Func<int, int, float, bool> isEnough = delegate (int playerPerformance, int performanceTarget, float performancePercentage) {
-        if(playerPerformance < performanceTarget && playerPerformance >= (float)(performanceTarget * performancePercentage)) {
+        if(playerPerformance < performanceTarget && playerPerformance >= performanceTarget * performancePercentage) {
           return true;
         }
         return false;
