@@ -593,13 +593,13 @@ public class DribblingLogic : GameplayLogic, IGameplayLogic
     private void CheckNextWave( bool playNextWave = true )
     {
         GameProgressManager progressMgr =  Factory.Get<GameProgressManager>();
-        bool isDribblingTraining        =  !IsTrainingModule();
-        if( isDribblingTraining )
+        bool isNotTraining              =  !IsTrainingModule();
+        if( isNotTraining )
         {  GameStateManager.Instance.OnUserInput( stealCommand );  }
 
         // there could be a conflict between the main 3star trigger
         // and the second wind trigger. Not sure which of those gets priority.
-        if( !isDribblingTraining && NeedsToShowSendWind() )
+        if( !isNotTraining && NeedsToShowSendWind() )
         {
             ShowSecondWind(()=> { 
                 if( currentLevel.HasReachedMaxWaves )
