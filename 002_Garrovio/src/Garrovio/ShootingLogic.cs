@@ -163,7 +163,7 @@ namespace Garrovio
 
             float min = 30f;
             float max = 100f;
-            float swipeLength = (float)level.ShootingInitialSwipeLength / max;
+            float swipeLength = level.ShootingInitialSwipeLength / max;
             float mainDefaultValue = UnityEngine.Random.Range(min, max) / max;
 
             panel.SetTarget(mainDefaultValue, swipeLength);
