@@ -119,8 +119,7 @@ namespace Garrovio.Kernel
 			images[0].gameObject.SetActive ( true );
 			Deferred deferred = new Deferred ();
 			StartCoroutine ( LoadBackground( deferred ) );
-			Promise promise = deferred.Promise;
-			return promise;
+			return deferred.Promise;
 		}
 
 		public Promise FadeInPromise ()
