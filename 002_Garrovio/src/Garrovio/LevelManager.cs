@@ -388,10 +388,8 @@ namespace Garrovio
             Assertion.Assert(
                 this.levels.Exists(l => l.Name.Equals(levelName)));
 
-            int currentIndex = this.levels.FindIndex(
+            return this.levels.FindIndex(
                 l => l.Name.Equals(levelName));
-
-            return currentIndex;
         }
 
         public LevelData Level
