@@ -19,7 +19,7 @@ namespace Garrovio
             = "SecondWindAdCoolDownEpoch";
         public const long SEC_IN_MIN = 60;
         public const long MIN_IN_HOUR = 60;
-        public const long AD_COOLDOWN = 20 * 60;
+        public const long AD_COOLDOWN = 20 * SEC_IN_MIN;
 
         public const string KEY_ADS_PLAYED_SECOND_WIND = "SecondWindAdsPlayed";
         public const string KEY_CAN_SHOW_ADS = "SecondWindCanPlayAds";

@@ -23,7 +23,7 @@ namespace Garrovio.Kernel
 		public const string KEY_RESULT_AD_COOLDOWN_EPOCH = "ResultAdCoolDownEpoch";
 		public const long SEC_IN_MIN = 60;
 		public const long MIN_IN_HOUR = 60;
-		public const long AD_COOLDOWN = 30 * 60;
+		public const long AD_COOLDOWN = 30 * SEC_IN_MIN;
 		public const string KEY_RESULT_CAN_SHOW_AD = "ResultCanShowAd";
 
 		// Timer for showing the ad
