@@ -44,9 +44,9 @@ namespace Garrovio
 
         public static PoolItemData From(PoolItemData source)
         {
-            var decksource = new PoolItemData();
-            decksource.Items = new List<PoolItem>(source.Items.ToArray());
-            return decksource;
+            var copy = new PoolItemData();
+            copy.Items = new List<PoolItem>(source.Items.ToArray());
+            return copy;
         }
 
     }
