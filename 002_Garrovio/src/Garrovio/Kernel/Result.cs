@@ -243,7 +243,7 @@ namespace Garrovio.Kernel
 			}
 
 			int cashDelta = 0;
-			int starDelta = 0;
+			int pearlDelta = 0;
 
 			Dictionary<LevelType, string> units = new Dictionary<LevelType, string>();
 			units[LevelType.TrainingBlocking] = "Blocking Skill Improved";
@@ -268,10 +268,10 @@ namespace Garrovio.Kernel
 					CreateUpdateNextLevel(Status.Unlocked);
 
 					cashDelta = levelData.Star3CashReward - currentProgress.consumedCash;
-					starDelta = levelData.Star3PearlReward - currentProgress.consumedPearls;
+					pearlDelta = levelData.Star3PearlReward - currentProgress.consumedPearls;
 
 					currentProgress.consumedCash += cashDelta;
-					currentProgress.consumedPearls += starDelta;
+					currentProgress.consumedPearls += pearlDelta;
 
 
 					resultProgress.UpdateResult(units[levelData.Type]);
@@ -297,10 +297,10 @@ namespace Garrovio.Kernel
 
 					// Substract from past consumption to prevent double earnings
 					cashDelta = levelData.Star2CashReward - currentProgress.consumedCash;
-					starDelta = levelData.Star2PearlReward - currentProgress.consumedPearls;
+					pearlDelta = levelData.Star2PearlReward - currentProgress.consumedPearls;
 
 					currentProgress.consumedCash += cashDelta;
-					currentProgress.consumedPearls += starDelta;
+					currentProgress.consumedPearls += pearlDelta;
 
 					resultProgress.UpdateResult(units[levelData.Type]);
 
@@ -324,10 +324,10 @@ namespace Garrovio.Kernel
 
 					// Substract from past consumption to prevent double earnings
 					cashDelta = levelData.Star1CashReward - currentProgress.consumedCash;
-					starDelta = levelData.Star1PearlReward - currentProgress.consumedPearls;
+					pearlDelta = levelData.Star1PearlReward - currentProgress.consumedPearls;
 
 					currentProgress.consumedCash += cashDelta;
-					currentProgress.consumedPearls += starDelta;
+					currentProgress.consumedPearls += pearlDelta;
 
 					resultProgress.UpdateResult(units[levelData.Type]);
 
@@ -362,11 +362,11 @@ namespace Garrovio.Kernel
 				CoinRewards.SetActive(false);
 			}
 
-			if (starDelta > 0) {
+			if (pearlDelta > 0) {
 				// Cash UI early update
 				PearlRewards.SetActive(true);
-				playerData.AddPearls(starDelta);
-				PearlRewardValue.text = string.Format("+{0}", starDelta);
+				playerData.AddPearls(pearlDelta);
+				PearlRewardValue.text = string.Format("+{0}", pearlDelta);
 			}else{
 				// No pearl earning
 				PearlRewards.SetActive(false);
