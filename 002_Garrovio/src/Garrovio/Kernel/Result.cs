@@ -448,9 +448,9 @@ namespace Garrovio.Kernel
 						if(secsHavePassed >= AD_COOLDOWN)
 						{
 							// Get the left over seconds
-							long racc = secsHavePassed % AD_COOLDOWN;
+							long leftOverSeconds = secsHavePassed % AD_COOLDOWN;
 							// Get the number of cooldowns that have passed
-							long skips = (secsHavePassed - racc) / AD_COOLDOWN;
+							long skips = (secsHavePassed - leftOverSeconds) / AD_COOLDOWN;
 
 							// Save the new epoch
 							timeKeeper.SaveEpoch(epoch);
