@@ -16,8 +16,8 @@ namespace Garrovio.Tutorial
                 return false;
             }
 
-            int value = PlayerPrefs.GetInt(tutorialKey, 0);
-            return Mathf.Clamp(value, 0, 1) == 0;
+            int value = PlayerPrefs.GetInt(tutorialKey, TutorialStatus.Inactive);
+            return Mathf.Clamp(value, TutorialStatus.Inactive, TutorialStatus.Complete) == TutorialStatus.Inactive;
         }
 
         public static bool IsTargetLevel()
@@ -33,7 +33,7 @@ namespace Garrovio.Tutorial
         // status --> 0 off 1 on
         public static void UpdateTutorialStatus(string tutorialKey, int status)
         {
-            int value = Mathf.Clamp(status, 0, 1);
+            int value = Mathf.Clamp(status, TutorialStatus.Inactive, TutorialStatus.Complete);
             PlayerPrefs.SetInt(tutorialKey, value);
             PlayerPrefs.Save();
         }
@@ -45,13 +45,13 @@ namespace Garrovio.Tutorial
                 return true;
             }
 
-            int value = PlayerPrefs.GetInt(tutorialKey, 0);
-            return Mathf.Clamp(value, 0, 1) == 0;
+            int value = PlayerPrefs.GetInt(tutorialKey, TutorialStatus.Inactive);
+            return Mathf.Clamp(value, TutorialStatus.Inactive, TutorialStatus.Complete) == TutorialStatus.Inactive;
         }
 
         protected void UpdateTutorial(string tutorialKey)
         {
-            PlayerPrefs.SetInt(tutorialKey, 1);
+            PlayerPrefs.SetInt(tutorialKey, TutorialStatus.Complete);
             PlayerPrefs.Save();
         }
     }
