@@ -247,7 +247,7 @@ namespace Garrovio.Environment
         {
             Vector3 opponentPosition = opponent.TargetPosition;
             opponentPosition.y = 0;
-            opponentPosition.z += 1.3f;
+            opponentPosition.z += DEFENDING_DISTANCE;
 
             SetTargetPosition(opponentPosition, BACKWARD_TIME / speed, null);
         }
@@ -258,7 +258,7 @@ namespace Garrovio.Environment
         {
             Vector3 opponentPosition = opponent.TargetPosition;
             opponentPosition.y = 0;
-            opponentPosition.z += 1.3f;
+            opponentPosition.z += DEFENDING_DISTANCE;
             SetPosition(opponentPosition);
         }
 
