@@ -528,7 +528,7 @@ namespace Garrovio.Environment
 					if(currentEnvironmentType == LevelType.OneVersusOne)
                     {
 						Factory.Get<TransitionWindow>().Queue(TransitionAnimationType.DUNK);
-						Factory.Get<CoroutineHelper>().StartProcess(1.1f, () => 
+						Factory.Get<CoroutineHelper>().StartProcess(TransitionDunk.TOTAL_TIME, () => 
 						{ 
 							player.StartDunk(false);
 							cameraDirector.DunkAirTime();
