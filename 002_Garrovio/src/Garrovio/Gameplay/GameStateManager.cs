@@ -148,9 +148,9 @@ namespace Garrovio.Gameplay
         {
             Debug.LogFormat("Initializing game\n");
 
-            GamePhase level = Common.Utils.Factory.Get<LevelManager>().LevelPhase;
+            GamePhase phase = Common.Utils.Factory.Get<LevelManager>().LevelPhase;
 
-            ChangePhase(level);
+            ChangePhase(phase);
 
             if(DribblingTutorial.IsTargetLevel())
             {
