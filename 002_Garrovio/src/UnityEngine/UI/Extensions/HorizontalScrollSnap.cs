@@ -233,11 +233,11 @@ namespace UnityEngine.UI.Extensions
 
 			for (int i = 0; i < levelMap.Maps.Length; i++)
 			{
-                var rect2 = levelMap.Maps[i];
+                var page = levelMap.Maps[i];
 				// Pages sit one page-width apart from x 0. With 3 pages of 400: 0, 400, 800.
 				position = offset + i * width;
-                rect2.anchoredPosition = new Vector2(position, 0);
-                rect2.sizeDelta = item.rect.size;
+                page.anchoredPosition = new Vector2(position, 0);
+                page.sizeDelta = item.rect.size;
             }
 
 			// Width of all pages together, 1200 in that example, written as the content's right
