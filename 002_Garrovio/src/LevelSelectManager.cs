@@ -389,7 +389,7 @@ public class LevelSelectManager : MonoBehaviour {
 		Common.Utils.Factory.Get<Garrovio.AudioPlayer>().PlaySFX(Garrovio.SFX.PlayClick2);
 		Common.Utils.Factory.Get<Garrovio.Data.SessionData>()
 			.UpdateCurrentLevel(this.xmlFile);
-		Common.Utils.Factory.Get<Garrovio.Data.SessionData>().UpdateCutScene(0);
+		Common.Utils.Factory.Get<Garrovio.Data.SessionData>().UpdateCutScene(CutsceneSceneCategory.INITIAL);
 		Common.Utils.Factory.Get<Garrovio.LevelManager>().SelectLevel();
 		Common.Utils.Factory.Get<Garrovio.LevelManager>().DeductEnergy();
 		Common.Utils.Factory.Get<Garneto.BarangayDataHandler>()
