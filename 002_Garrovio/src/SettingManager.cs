@@ -167,10 +167,10 @@ public class SettingManager : MonoBehaviour {
         FBButton.interactable = enable;
     }
 
-    public void IsConnected(bool disableButton)
+    public void IsConnected(bool connected)
     {
         //free and connected || connected
-        if (disableButton)
+        if (connected)
         {
 
             FBButton.GetComponent<Image>().color = Color.white;
