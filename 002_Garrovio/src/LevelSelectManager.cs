@@ -253,10 +253,10 @@ public class LevelSelectManager : MonoBehaviour {
 			this.difficultyDisplay.text = "Difficult";
 		}
 	}
-	private void ComputeDifficulty(string EnemylevelData)
+	private void ComputeDifficulty(string levelName)
 	{
 		selectedLevel = Common.Utils.Factory.Get<Garrovio.LevelManager>()
-			.getLevelEnemyStats(EnemylevelData);
+			.getLevelEnemyStats(levelName);
 		Garrovio.CharacterData playerStats =
 			Common.Utils.Factory.Get<Garrovio.Data.PlayerData>().PlayerStats;
 		Common.Utils.Factory.Get<Garrovio.LevelManager>().UpdateLevel(selectedLevel);
