@@ -42,8 +42,6 @@ public class CharacterActionCollection : MonoBehaviour{
 
 	public GameObject getActionPrefab(string action_code){
 
-		GameObject character = ActionCollectionList.Find(actionPrefab => actionPrefab.codeName == action_code).actionPrefab;
-	
-		return character;
+		return ActionCollectionList.Find(actionPrefab => actionPrefab.codeName == action_code).actionPrefab;
 	}
 }
