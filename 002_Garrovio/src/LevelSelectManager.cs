@@ -9,7 +9,7 @@ using Garrovio.UI;
 public class LevelSelectManager : MonoBehaviour {
 	private const float AUTOSCROLL_TIME = 0.25f;
 
-	#region waipu2
+	#region Variables
 	[SerializeField]
 	GameObject[] gamePrize;
 
